@@ -1,0 +1,19 @@
+using Selmedex.Commands;
+using Selmedex.ViewModels;
+
+namespace Selmedex.Commands
+{
+    public class MainWindowMenuConfigurationCommand : RelayCommand<MainWindowViewModel>
+    {
+        public MainWindowMenuConfigurationCommand(MainWindowViewModel model) : base(model)
+        { }
+
+        /// <summary>
+        /// Index 4 must match the Configuration tab's position.
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            Model.SelectTab(4);
+        }
+    }
+} // End Namespace.

@@ -1,0 +1,24 @@
+using System.Windows;
+
+using Locators.R2Advanced;
+
+using Selmedex.ViewModels;
+using Selmedex.ViewModels.Interfaces;
+
+namespace Selmedex.Commands
+{
+	/// <summary>
+	/// Command that passes the alert settings update to the tab's view model.
+	/// </summary>
+	public class ManageDeviceTabUpdateAlertsCommand : RelayCommand<IManageDeviceTabViewModel>
+	{
+		public ManageDeviceTabUpdateAlertsCommand(IManageDeviceTabViewModel model)
+			: base(model)
+		{
+		}
+		public override void Execute(object parameter)
+		{
+			Model.UpdateAlertSettings();
+		}
+	}
+}
