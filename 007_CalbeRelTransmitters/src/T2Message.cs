@@ -28,6 +28,14 @@ namespace CalbeRel.Transmitters
             RecvdInvalidChecksum
         };
 
+        /// <summary>
+        /// The station a request is sent from: the second numeric field of every request.
+        /// </summary>
+        public enum StationType
+        {
+            Common = 0
+        };
+
         // message mapping
         private const int HEADER_LENGTH = 13;
         private const int MIN_MESSAGE_LENGTH = 16;
