@@ -24,27 +24,27 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging.Simulat
                 // The same readings go into every entry, so only UTCDateAndTime tells entries
                 // apart.
                 logEntry.BatteryPercentage = 9;
-                logEntry.BluetoothCommunicationMode = BluetoothCommunicationMode.UNINITIALISED;
-                logEntry.CalibrationTest = CalibrationTestStatus.FAILED;
+                logEntry.BluetoothCommunicationMode = BluetoothCommunicationMode.BT_STREAM_OFF;
+                logEntry.CalibrationTest = CalibrationTestStatus.TEST_FAILED;
                 logEntry.Current = 0.02f;
                 logEntry.Depth = 5.1f;
-                logEntry.DepthDetectionTypeMode = DepthDetectionTypeMode.NOT_DETECTED;
-                logEntry.DetectionFrequency = DetectionFrequency.FREQ_440;
-                logEntry.DetectionMode = DetectionMode.SIGNAL_STRENGTH;
+                logEntry.DepthDetectionTypeMode = DepthDetectionTypeMode.LINE;
+                logEntry.DetectionFrequency = DetectionFrequency.POWER;
+                logEntry.DetectionMode = DetectionMode.POWER;
                 "040".ToCharArray().CopyTo(logEntry.FaultCode, 0);
                 logEntry.GPSLatitude = 54.637245;
                 logEntry.GPSLongitude = 0.1234567;
-                logEntry.Hazard = HazardStatus.MINOR;
-                logEntry.HealthCheck = HealthCheckStatus.PASS;
+                logEntry.Hazard = HazardStatus.HAZARD_ZONE_ON_ALARM_OFF;
+                logEntry.HealthCheck = HealthCheckStatus.TEST_PASSED;
                 logEntry.UTCDateAndTime = date;
                 logEntry.LocatorScale = 75;
                 logEntry.NumberOfGPSSatellites = 10;
                 logEntry.NumericScale = 100;
-                logEntry.OverloadProtection = OverloadProtectionStatus.NOT_PROTECTED;
+                logEntry.OverloadProtection = OverloadProtectionStatus.OFF;
                 logEntry.PointOfInterest = 0;
-                logEntry.SwingAlert = SwingAlertStatus.NO_ALERT;
-                logEntry.TriggerRelease = TriggerReleaseStatus.TRIGGER_RELEASE_NOT_PERFORMED_LOW_DEPTH;
-                logEntry.Unit = DefaultUnits.UnitsInFeet;
+                logEntry.SwingAlert = SwingAlertStatus.SWING_ALERT_ON_ALARM_OFF;
+                logEntry.TriggerRelease = TriggerReleaseStatus.OFF;
+                logEntry.Unit = DefaultUnits.IMPERIAL;
 
                 logEntries.Add(logEntry);
 

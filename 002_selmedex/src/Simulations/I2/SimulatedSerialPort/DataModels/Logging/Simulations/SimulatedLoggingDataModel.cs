@@ -24,7 +24,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging.Simulat
 
             sessionID.CalibrationDue = UnixTime.Instance.ConvertTo(new DateTime(2020, 2, 1));
             sessionID.FileLength = 12345;
-            sessionID.MaintenanceScheduler = MaintenanceScheduler.NORMAL_SCHEDULE;
+            sessionID.MaintenanceScheduler = MaintenanceScheduler.ON;
             sessionID.SessionDateAndTime = UnixTime.Instance.ConvertTo(new DateTime(2017, 2, 1));
             // Transfer and UTC stamps come from the clock at construction, so they differ between
             // runs, unlike the fixed dates around them.
