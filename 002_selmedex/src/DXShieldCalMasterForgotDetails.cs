@@ -37,7 +37,7 @@ namespace Selmedex
         /// </summary>
         public async Task RunAsync(string emailAddress)
         {
-            client.BaseAddress = new Uri("https://localhost:44379/"); // Calibration Master
+            client.BaseAddress = new Uri(CalMasterSettings.BaseAddress); // Calibration Master
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 

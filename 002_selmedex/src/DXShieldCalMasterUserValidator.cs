@@ -31,7 +31,7 @@ namespace Selmedex
 
         public async Task RunAsync(string username, string password)
         {
-            client.BaseAddress = new Uri("https://localhost:44379/");
+            client.BaseAddress = new Uri(CalMasterSettings.BaseAddress);
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             try
@@ -40,10 +40,7 @@ namespace Selmedex
                 model.UserName = username;
                 model.Password = password;
 
-                var url = await ValidateUserAsync(model);
-                var response = responseMessage;
-                response = await ValidateUserAsync(model);
-                responseMessage = response;
+                responseMessage = await ValidateUserAsync(model);
             }
             catch (Exception ex)
             {

@@ -21,12 +21,10 @@ namespace Selmedex.BluetoothFormatEditor
 
             // configures the gui
             textSeparator.Text = this.viewModel.CustomBluetoothFormatEditorVM.CustomFieldList.Separator;
-            // Only set when empty, so a close action already set on the shared view model is kept
-            // rather than replaced by this window's Close.
-            if (this.viewModel.CustomBluetoothFormatEditorVM.CloseAction == null)
-            {
-                this.viewModel.CustomBluetoothFormatEditorVM.CloseAction = Close;
-            }
+            // The view model outlives the window, so each opening closes itself and starts with no
+            // upload chosen.
+            this.viewModel.CustomBluetoothFormatEditorVM.CloseAction = Close;
+            this.viewModel.CustomBluetoothFormatEditorVM.UploadActionSelected = false;
         }
 
         /// <summary>

@@ -56,8 +56,8 @@ namespace Selmedex.Csv
             format.BodyFields.Add(new CustomField("Depth", "Depth"));
             format.BodyFields.Add(new CustomField("Current", "Current"));
             format.BodyFields.Add(new CustomField("Unit", "Unit"));
-            // Given the same Line/Sonde heading that the ISeries list uses for LineSonde.
-            format.BodyFields.Add(new CustomField("DepthDetectionTypeMode", "Line/Sonde"));
+            // The same field name and Line/Sonde heading as in the ISeries list.
+            format.BodyFields.Add(new CustomField("LineSonde", "Line/Sonde"));
             format.BodyFields.Add(new CustomField("Latitude", "Latitude"));
             format.BodyFields.Add(new CustomField("Longitude", "Longitude"));
             format.BodyFields.Add(new CustomField("NumberOfSatellites", "GPS Satellites"));

@@ -14,16 +14,12 @@ namespace Selmedex.ShieldEditor
         {
             this.viewModel = viewModel;
             this.InitializeComponent();
-            // The separator box is filled from CustomBluetoothFormatEditorVM, while saving writes
-            // to CustomShieldEditorVM.
-            this.textSeparator.Text = this.viewModel.CustomBluetoothFormatEditorVM.CustomFieldList.Separator;
+            this.textSeparator.Text = this.viewModel.CustomShieldEditorVM.CustomFieldList.Separator;
 
-            // The close action is set only once, so a view model reused across windows keeps
-            // closing the first window that was set on it.
-            if (this.viewModel.CustomShieldEditorVM.CloseAction == null)
-            {
-                this.viewModel.CustomShieldEditorVM.CloseAction = Close;
-            }
+            // The view model outlives the window, so each opening closes itself and starts with no
+            // upload chosen.
+            this.viewModel.CustomShieldEditorVM.CloseAction = Close;
+            this.viewModel.CustomShieldEditorVM.UploadActionSelected = false;
         }
         
         public bool UploadOptionSelected()
