@@ -458,18 +458,19 @@ namespace CalbeRel.Locators
         }
 
         /// <summary>
-        /// Reads only the first ten lines, for the header values. A file with fewer than ten lines,
-        /// or one that cannot be opened, returns false. No readings are loaded.
+        /// Reads only the first eleven lines ("sep=" row and ten header rows), for the header values.
+        /// A file with fewer than eleven lines, or one that cannot be opened, returns false. No
+        /// readings are loaded.
         /// </summary>
         public bool readCsvFileHeader(string filename)
         {
-            string[] headerLines = new string[10];
+            string[] headerLines = new string[11];
 
             try
             {
                 using (var sr = new StreamReader(filename))
                 {
-                    for (int i = 0; i < 10; i++)
+                    for (int i = 0; i < 11; i++)
                     {
                         string s = sr.ReadLine();
 

@@ -526,7 +526,7 @@ namespace CalbeRel.Locators
             }
             // Telling Locator to return all files of both types
 
-            filesExpected = newFileEnd - newFileStart + 1 + oldFileEnd - oldFileStart + 1;
+            filesExpected = newFileEnd - newFileStart + 1 + ((oldFileEnd > 0) ? oldFileEnd - oldFileStart + 1 : 0);
             filesCount = 0;
 
             setNextState(LocatorCommState.WaitingForReplyFileDetails);
@@ -805,10 +805,7 @@ namespace CalbeRel.Locators
             }
 
             // See if the device is in four char mode
-            if (deviceType.Substring(0, 1) == "7")
-            {
-                fourCharFileNumbers = true;
-            }
+            fourCharFileNumbers = (deviceType.Substring(0, 1) == "7");
 
             // Store RTC time
             currentRtcDate = rtcDate;
@@ -1004,7 +1001,7 @@ namespace CalbeRel.Locators
                             "Message: " + System.Environment.NewLine +
                             exc.Message + System.Environment.NewLine +
                             "InnerException:" + System.Environment.NewLine +
-                            exc.InnerException.ToString());
+                            exc.InnerException);
 
                 return false;
             }
@@ -1180,7 +1177,7 @@ namespace CalbeRel.Locators
                     "Message: " + System.Environment.NewLine +
                     exc.Message + System.Environment.NewLine +
                     "InnerException:" + System.Environment.NewLine +
-                    exc.InnerException.ToString());
+                    exc.InnerException);
                 return false;
             }
             }
@@ -1709,9 +1706,6 @@ namespace CalbeRel.Locators
                     // Send a main to start the transfer of the contents of this file
                     sendMain();
 
-                    // Update file counter
-                    filesCount++;
-
                     // We are expecting to receive the file...
                     setNextState(LocatorCommState.WaitingForReplyFileContent);
                     commEnding = LocatorExpectedEnding.CRorLF;
@@ -1802,6 +1796,9 @@ namespace CalbeRel.Locators
                     {
                     }
 
+                    // Update file counter
+                    filesCount++;
+
                     // Tell the world...
                     if (ReceivedFileEventHandler != null)
                     {
@@ -1819,9 +1816,6 @@ namespace CalbeRel.Locators
 
                         // Send a main to start the transfer of the contents of this file
                         sendMain();
-
-                        // Update file counter
-                        filesCount++;
 
                         // We are expecting to receive the file...
                         setNextState(LocatorCommState.WaitingForReplyFileContent);

@@ -2,9 +2,13 @@
 // that BluetoothLocatorManager calls. There is one radio; discovery finds the stand-in devices put into
 // wclStandIn.Devices (e.g. the stand-in I-series locator of stubs/IseriesLocator); pairing and connecting
 // succeed; Write hands the bytes to the connected device and its replies come back through OnData on the
-// writing thread, which is the thread that reads the channel.
+// writing thread, which is the thread that reads the channel. What a device sends unasked (e.g. the
+// I-series continuous strings) is collected every few milliseconds through the SynchronizationContext that
+// was current at Connect (the program's UI thread, which also pumps the channel), so OnData never races
+// the reader.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace wcl
 {
@@ -15,6 +19,8 @@ namespace wcl
         string Address { get; }
         /// <summary>Takes the bytes written to the device and returns what it sends back (may be empty).</summary>
         byte[] Receive(byte[] data);
+        /// <summary>Returns what the device sends unasked by now (may be empty).</summary>
+        byte[] Transmit();
     }
 
     public static class wclStandIn
@@ -181,7 +187,10 @@ namespace wcl
 
     public class wclClient
     {
+        private const int POLL_MSEC = 20;
+
         private IwclStandInDevice connected;
+        private Timer poll;
 
         public wclBluetoothParams BluetoothParams { get; } = new wclBluetoothParams();
         public wclBuffers Buffers { get; } = new wclBuffers();
@@ -196,13 +205,23 @@ namespace wcl
             IwclStandInDevice device = wclStandIn.Find(BluetoothParams.Address);
             if (device == null) return wclErrors.WCL_E_NOT_FOUND;
             connected = device;
+            SynchronizationContext context = SynchronizationContext.Current ?? new SynchronizationContext();
+            poll = new Timer(state => context.Post(s => Deliver(device), null), null, POLL_MSEC, POLL_MSEC);
             if (OnConnect != null) OnConnect(this, new wclConnectEventArgs());
             return wclErrors.WCL_E_SUCCESS;
+        }
+
+        private void Deliver(IwclStandInDevice device)
+        {
+            if (connected != device) return;
+            byte[] data = device.Transmit();
+            if (data != null && data.Length > 0 && OnData != null) OnData(this, new wclDataEventArgs { Data = data });
         }
 
         public int Disconnect()
         {
             if (connected == null) return wclErrors.WCL_E_SUCCESS;
+            poll.Dispose();
             connected = null;
             if (OnDisconnect != null) OnDisconnect(this, EventArgs.Empty);
             return wclErrors.WCL_E_SUCCESS;
