@@ -25,6 +25,8 @@ namespace IseriesStandIn
         private bool sendBt2;
         private readonly Queue<int> transfer = new Queue<int>();
         private IseriesLogFile current;
+        // Commands may be written from another thread than the one collecting the unasked output
+        private readonly object sync = new object();
 
         public IseriesDevice(string serial, string model)
         {
@@ -96,7 +98,11 @@ namespace IseriesStandIn
 
         public byte[] Receive(byte[] data)
         {
-            string cmd = Encoding.ASCII.GetString(data);
+            lock (sync) return Encoding.ASCII.GetBytes(answer(Encoding.ASCII.GetString(data)));
+        }
+
+        private string answer(string cmd)
+        {
             // A command holds back the next continuous string for a period
             sinceSent.Restart();
             string reply = "";
@@ -150,13 +156,18 @@ namespace IseriesStandIn
                 sb.Append(nextHead());
                 reply = sb.ToString();
             }
-            return Encoding.ASCII.GetBytes(reply);
+            return reply;
         }
 
         public byte[] Transmit()
         {
+            lock (sync) return Encoding.ASCII.GetBytes(continuousString());
+        }
+
+        private string continuousString()
+        {
             if (!Continuous || sinceSent.ElapsedMilliseconds < ContinuousPeriodMsec)
-                return new byte[0];
+                return "";
             sinceSent.Restart();
             DateTime rtc = Rtc;
             string model = Model.Substring(0, 3);
@@ -169,7 +180,7 @@ namespace IseriesStandIn
                 s = string.Format(inv, "MD{0}SN{1}SW{2}TM{3:HH:mm}DT{3:dd/MM/yy}CD{4:00}ES0BT{5}MO{6}SS{7:00}UM{8}DP{9:000}\r\n",
                     model, Serial, sw, rtc, calDueMonths, Battery, Mode, Signal, Unit, Depth);
             sendBt2 = !sendBt2;
-            return Encoding.ASCII.GetBytes(s);
+            return s;
         }
 
         // d date ddMMyy, t time HHmm, s serial, c calibration due ddMMyy, i user, m contact, p telephone;
