@@ -1,0 +1,24 @@
+using System.Data;
+
+namespace dalnera.LocatorAnalysis
+{
+    /// <summary>
+    /// The locator analysis report data. Its tables and columns come from the schema that
+    /// selmedex writes the report with (Schema\LocatorAnalysisDataSet.xsd), built in here.
+    /// </summary>
+    public class LocatorAnalysisDataSet : DataSet
+    {
+        public LocatorAnalysisDataSet()
+        {
+            ReadXmlSchema(typeof(LocatorAnalysisDataSet).Assembly.GetManifestResourceStream("dalnera.Schema.LocatorAnalysisDataSet.xsd"));
+        }
+
+        public DataTable tableDocumentInfo { get { return Tables["tableDocumentInfo"]; } }
+        public DataTable tableLocatorInfo { get { return Tables["tableLocatorInfo"]; } }
+        public DataTable tablePie01 { get { return Tables["tablePie01"]; } }
+        public DataTable tablePie02 { get { return Tables["tablePie02"]; } }
+        public DataTable tableCriteria { get { return Tables["tableCriteria"]; } }
+        public DataTable tableStringList { get { return Tables["tableStringList"]; } }
+        public DataTable tableModeStatistics { get { return Tables["tableModeStatistics"]; } }
+    }
+}
