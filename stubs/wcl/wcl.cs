@@ -5,7 +5,7 @@
 // writing thread, which is the thread that reads the channel. What a device sends unasked (e.g. the
 // I-series continuous strings) is collected every few milliseconds through the SynchronizationContext that
 // was current at Connect (the program's UI thread, which also pumps the channel), so OnData never races
-// the reader.
+// the reader; with no context there, it comes on a pool thread.
 using System;
 using System.Collections.Generic;
 using System.Threading;
