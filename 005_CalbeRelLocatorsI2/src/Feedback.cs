@@ -21,7 +21,13 @@ namespace CalbeRel.Locators.I2
             Information,
 
             /// <summary>System request to an external program - see message.</summary>
-            Control
+            Control,
+
+            /// <summary>A sequence has finished - see message.</summary>
+            Complete,
+
+            /// <summary>Notice for the user - see message.</summary>
+            Notice
         }
 
         /// <summary>Type of feedback.</summary>

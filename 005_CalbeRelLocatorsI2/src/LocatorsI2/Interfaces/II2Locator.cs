@@ -1,6 +1,7 @@
 using CalbeRel.Locators.I2;
 using System;
 using System.Collections.Generic;
+using Setting = CalbeRel.Transmitters.Setting;
 
 namespace LocatorsI2.Interfaces {
     /// <summary>
