@@ -849,7 +849,7 @@ namespace CalbeRel.Locators.I2
                     return;
                 }
 
-                byte[] nameBytes = Encoding.UTF8.GetBytes(seq.files[f].destination);
+                byte[] nameBytes = Encoding.GetEncoding(28591).GetBytes(seq.files[f].destination);
                 byte[] wrq = new byte[4 + nameBytes.Length];
                 BitConverter.GetBytes((uint)content.Length).CopyTo(wrq, 0);
                 nameBytes.CopyTo(wrq, 4);
@@ -977,7 +977,7 @@ namespace CalbeRel.Locators.I2
                 int msgId = getMsgId();
                 string frame = wrapMessage(session + "," + msgId.ToString("D3") + "," + protocol + ",001,000," + payload);
                 clearReceiveBuffer();
-                transmitMessage(Encoding.UTF8.GetBytes(frame));
+                transmitMessage(Encoding.GetEncoding(28591).GetBytes(frame));
                 replyTimeoutTimer.Restart();
 
                 StateHelperResult res = StateHelperResult.InProgress;
@@ -1079,7 +1079,7 @@ namespace CalbeRel.Locators.I2
                 int end = receiveBuffer.IndexOf(ETX, start);
                 if (end > start)
                 {
-                    result = Encoding.UTF8.GetString(receiveBuffer.GetRange(start + 1, end - start - 1).ToArray());
+                    result = Encoding.GetEncoding(28591).GetString(receiveBuffer.GetRange(start + 1, end - start - 1).ToArray());
                     receiveBuffer.RemoveRange(0, end + 1);
                 }
             }

@@ -83,11 +83,11 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
         }
 
         /// <summary>
-        /// Characters outside ASCII are sent as '?' by the ASCII encoder.
+        /// Each character goes out as one Latin-1 byte, so binary packets pass unchanged.
         /// </summary>
         public void Write(string data)
         {
-            byte[] output = Encoding.ASCII.GetBytes(data);
+            byte[] output = Encoding.GetEncoding(28591).GetBytes(data);
             DataOutputEventHandler?.Invoke(output);
         }
         public List<string> FindPorts()
@@ -129,7 +129,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
             if (PortOpened())
             {
                 // ReceivedData is overwritten on each call, so only the latest chunk can be read.
-                ReceivedData = Encoding.ASCII.GetString(msg);
+                ReceivedData = Encoding.GetEncoding(28591).GetString(msg);
 
                 DataReceived?.Invoke(this, null);
             }

@@ -88,43 +88,40 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
 
             readyToWrite.WaitOne();
 
-            if (mode != TransferMode.FILETRANSFER)
+            // Released in finally, so a message that throws cannot leave the writer blocked.
+            try
             {
-                string[] splitted = ic.Split(',');
-                // Messages with fewer than four fields are ignored without a reply.
-                if (splitted.Length > 3)
+                if (mode != TransferMode.FILETRANSFER)
                 {
-                    string messageID = splitted[2];
-                    string protocol = splitted[3];
-                    if (protocol == "001")
+                    string[] splitted = ic.Split(',');
+                    // Messages with fewer than four fields are ignored without a reply.
+                    if (splitted.Length > 3)
                     {
-                        mode = TransferMode.PROTOCOL;
-                        InterpretProtocolMessage(ic, messageID);
-                        readyToWrite.ReleaseMutex();
+                        string messageID = splitted[2];
+                        string protocol = splitted[3];
+                        if (protocol == "001")
+                        {
+                            mode = TransferMode.PROTOCOL;
+                            InterpretProtocolMessage(ic, messageID);
 
-                        mode = TransferMode.NONE;
-                    }
-                    else if (protocol == "002")
-                    {
-                        mode = TransferMode.FILETRANSFER;
-                        // Setup File Transfer mode that can receive my messages
-                        messageToWrite = "62509," + messageID + ",001,001,000,";
-                        this.WrapMessage();
-                        readyToWrite.ReleaseMutex();
-                    }
-                    else
-                    {
-                        readyToWrite.ReleaseMutex();
+                            mode = TransferMode.NONE;
+                        }
+                        else if (protocol == "002")
+                        {
+                            mode = TransferMode.FILETRANSFER;
+                            // Setup File Transfer mode that can receive my messages
+                            messageToWrite = "62509," + messageID + ",001,001,000,";
+                            this.WrapMessage();
+                        }
                     }
                 }
                 else
                 {
-                    readyToWrite.ReleaseMutex();
+                    this.InterpretFileTransferMessage(ic);
                 }
             }
-            else
+            finally
             {
-                this.InterpretFileTransferMessage(ic);
                 // Release lock
                 readyToWrite.ReleaseMutex();
             }
@@ -161,9 +158,17 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
             {
                 Model.Configuration.HandleConfigurationMessage(ic, ref messageToWrite, timeConverter);
             }
+            else if (ic.Contains("\"Mod\":\"Cal\""))
+            {
+                Model.Calibration.HandleCalibrationMessage(ic, ref messageToWrite, timeConverter);
+            }
             else if (ic.Contains("Log"))
             {
                 Model.Logging.HandleLoggingMessage(ic, ref messageToWrite, timeConverter);
+            }
+            else if (ic.Contains("Reboot"))
+            {
+                messageToWrite = "62509," + messageID + ",001,001,000,";
             }
             this.WrapMessage();
         }
@@ -187,12 +192,12 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
         }
 
         /// <summary>
-        /// Packet fields are little-endian 16-bit values read from the ASCII bytes, so byte values
-        /// above 0x7F were already turned into '?'. Input shorter than four bytes throws.
+        /// Packet fields are little-endian 16-bit values read from the Latin-1 bytes, one byte per
+        /// character. Input shorter than four bytes throws.
         /// </summary>
         private void InterpretFileTransferMessage(string ic)
         {
-            byte[] bytes = Encoding.ASCII.GetBytes(ic);
+            byte[] bytes = Encoding.GetEncoding(28591).GetBytes(ic);
             UInt16 operationCode = BitConverter.ToUInt16(bytes, 0);
             UInt16 payload = BitConverter.ToUInt16(bytes, 2);
             // 0x0001 Read request (RRQ)
@@ -232,7 +237,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
             BitConverter.GetBytes(ack).CopyTo(pkg, 0);
             BitConverter.GetBytes(pl).CopyTo(pkg, 2);
             BitConverter.GetBytes(payload).CopyTo(pkg, 4);
-            messageToWrite = Encoding.ASCII.GetString(pkg);
+            messageToWrite = Encoding.GetEncoding(28591).GetString(pkg);
         }
 
         /// <summary>
@@ -254,10 +259,20 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
             // Serialises handlers, so one received chunk is fully handled before the next one is
             // read.
             dataReadingMutex.WaitOne();
-            string msg = comPort.ReadExisting();
-            // Call event inside local simulation loop
-            this.ReceiveIncomingMessage(msg);
-            dataReadingMutex.ReleaseMutex();
+            try
+            {
+                string msg = comPort.ReadExisting();
+                // Call event inside local simulation loop
+                this.ReceiveIncomingMessage(msg);
+            }
+            catch (Exception)
+            {
+                // A message the simulator cannot read gets no reply, as from a device.
+            }
+            finally
+            {
+                dataReadingMutex.ReleaseMutex();
+            }
         }
     }
 

@@ -1,3 +1,4 @@
+using Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Calibration;
 using Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration;
 using Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory;
 using Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging.Simulations;
@@ -15,10 +16,12 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels
             this.Inventory = new InventoryDataModel();
             this.Configuration = new ConfigurationDataModel();
             this.Logging = new SimulatedLoggingDataModel();
+            this.Calibration = new CalibrationDataModel();
         }
 
         public InventoryDataModel Inventory { get; set; }
         public ConfigurationDataModel Configuration { get; set; }
         public ILoggingDataModel Logging { get; set; }
+        public CalibrationDataModel Calibration { get; set; }
     }
 }

@@ -47,6 +47,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
             HealthCheckReminderMode = HealthCheckReminderMode.MONTHLY;
             SelfCalibrationDate = DateTime.Now;
             SelfCalReminderMode = SelfCalReminderMode.YEARLY;
+            CalCheck = false;
+            RTCFailLockout = false;
+            CustomBluetoothString = string.Empty;
         }
 
         #endregion
@@ -80,6 +83,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
         public HealthCheckReminderMode HealthCheckReminderMode { get; set; }
         public DateTime SelfCalibrationDate { get; set; }
         public SelfCalReminderMode SelfCalReminderMode { get; set; }
+        public bool CalCheck { get; set; }
+        public bool RTCFailLockout { get; set; }
+        public String CustomBluetoothString { get; set; }
         
         #endregion
 
@@ -229,7 +235,17 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
                     HealthCheckDate = timeConverter.ConvertFrom(UInt32.Parse(itemValue));
                     break;
                 case "HealthCheckMode":
+                case "HealthCheckReminderMode":
                     HealthCheckReminderMode = (HealthCheckReminderMode)UInt32.Parse(itemValue);
+                    break;
+                case "CalCheck":
+                    CalCheck = bool.Parse(itemValue);
+                    break;
+                case "RTCFailLockout":
+                    RTCFailLockout = bool.Parse(itemValue);
+                    break;
+                case "CustBTString":
+                    CustomBluetoothString = itemValue;
                     break;
                 case "SelfCalDate":
                     SelfCalibrationDate = timeConverter.ConvertFrom(UInt32.Parse(itemValue));
@@ -249,7 +265,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
             switch (item)
             {
                 case "SwingAlert":
-                    SwingAlert = (SwingAlert)UInt32.Parse(itemValue);
+                    SwingAlert = bool.Parse(itemValue) ? SwingAlert.ENABLED : SwingAlert.DISABLED;
                     break;
                 case "SwingLimit":
                     JObject accountObject = (JObject)JObject.Parse(itemValue);
@@ -264,7 +280,8 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
         }
 
         /// <summary>
-        /// The value is encoded in the same form Set accepts: enums and flags as integers, dates as
+        /// The value is encoded in the same form Set accepts: enums and flags as integers (SwingAlert,
+        /// CalCheck and RTCFailLockout as true/false), dates as
         /// Unix seconds, and text as a quoted string.
         /// </summary>
         private void GenerateGetResponse(JObject accountObject, string item, ref string itemValue)
@@ -343,7 +360,17 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
                     itemValue = UnixTime.Instance.ConvertTo(HealthCheckDate).ToString();
                     break;
                 case "HealthCheckMode":
+                case "HealthCheckReminderMode":
                     itemValue = ((UInt32)HealthCheckReminderMode).ToString();
+                    break;
+                case "CalCheck":
+                    itemValue = CalCheck ? "true" : "false";
+                    break;
+                case "RTCFailLockout":
+                    itemValue = RTCFailLockout ? "true" : "false";
+                    break;
+                case "CustBTString":
+                    itemValue = Newtonsoft.Json.JsonConvert.ToString(CustomBluetoothString);
                     break;
                 case "SelfCalDate":
                     itemValue = UnixTime.Instance.ConvertTo(SelfCalibrationDate).ToString();
@@ -359,7 +386,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
             switch (item)
             {
                 case "SwingAlert":
-                    itemValue = ((UInt32)SwingAlert).ToString();
+                    itemValue = (SwingAlert == SwingAlert.ENABLED) ? "true" : "false";
                     break;
                 case "SwingLimit":
                     itemValue = SwingLimit.ToString();

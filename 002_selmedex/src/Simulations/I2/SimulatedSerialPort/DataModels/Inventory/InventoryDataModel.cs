@@ -20,6 +20,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
             public const string ManufacturingLog = "ManuLog";
             public const string LocatorInformation = "LocInfo";
             public const string SetMode = "SetMode";
+            public const string TimeZone = "TimeZone";
             public const string CommandGET = "Get";
             public const string CommandSET = "Set";
             public const string CommandFLUSH = "Flush";
@@ -37,6 +38,10 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
         public ManufacturingLog ManufacturingLog { get; set; }
         public LocatorInfo LocatorInformation { get; set; }
         public SetMode SetMode { get; set; }
+        /// <summary>
+        /// Index into SessionID.UTCTimeZones; the simulated session was logged in zone 10.
+        /// </summary>
+        public int TimeZone { get; set; }
 
         public InventoryDataModel()
         {
@@ -50,6 +55,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
             ManufacturingLog = new ManufacturingLog();
             LocatorInformation = new LocatorInfo();
             SetMode = SetMode.UNINITIALISED;
+            TimeZone = 10;
 
             SysTime = new DateTime(2011, 6, 10, 15, 24, 16);
             ServiceLogFormatter = new ServiceLogsFormatter();
@@ -135,6 +141,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
                 case InventoryMessages.SetMode:
                     itemValue = ((int)SetMode).ToString();
                     break;
+                case InventoryMessages.TimeZone:
+                    itemValue = TimeZone.ToString();
+                    break;
                 case InventoryMessages.ServiceLog:
                     itemValue = ServiceLogFormatter.GetFormattedString(ServiceLogs);
                     break;
@@ -179,6 +188,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
                     // Reads the token again from the request instead of using itemValue. The int
                     // cast does not check that the number is a defined SetMode value.
                     SetMode = (SetMode)(int.Parse(accountObject.GetValue(item).ToString()));
+                    break;
+                case InventoryMessages.TimeZone:
+                    TimeZone = int.Parse(itemValue);
                     break;
                 case InventoryMessages.ServiceLog:
                     ServiceLog log = new ServiceLog();

@@ -27,6 +27,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
         public int SessionIndex { get; set; }
 
         private FileNameTime converter = new FileNameTime();
+        private bool headerSent = false;
+        // Bytes per log row as the locator sends them; a LogEntry fills the first 52.
+        private const int LogRowLength = 56;
 
         /// <summary>
         /// The message ID is field 2 and the command is the JSON "Cmd" value. An unknown command
@@ -55,6 +58,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
                 case "Finalize":
                     response = this.FinaliseQueries(messageID);
                     break;
+                case "GetFaultCodes":
+                    response = this.GetFaultCodes(messageID);
+                    break;
 
                 default:
                     break;
@@ -77,12 +83,12 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
         }
 
         /// <summary>
-        /// Status 002 means no query or log is open, and 018 means the selected session has no
-        /// further entries.
+        /// Status 002 means no log is open, and 007 means the selected session has no further
+        /// entries. The session header comes first, then one row per entry.
         /// </summary>
         private string GetNextLogEntry(string messageID) {
             string response = "62509," + messageID + ",001,001,";
-            if (QueryOpened && SessionsQueryOpened)
+            if (SessionsQueryOpened)
             {
                 // SessionIndex indexes Sessions here, but GetNextSession advances it over
                 // SessionsInQueryRange.
@@ -90,17 +96,24 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
                 {
                     response += "002,";
                 }
+                else if (!headerSent)
+                {
+                    headerSent = true;
+                    response += "000,{\"Mod\":\"Log\",\"NextLogEntry\":\"LogHdr\",\"Data\":\"" + this.Sessions[SessionIndex].SessionName + "\"}";
+                }
                 else
                 {
                     string logsEntryBase64 = this.Sessions[SessionIndex].GetNextLogEntry();
                     if (logsEntryBase64 != string.Empty)
                     {
-                        response += "000,{\"Mod\":\"Log\",\"NextLogEntry\":\"" + logsEntryBase64 + "\"}";
+                        byte[] row = new byte[LogRowLength];
+                        Convert.FromBase64String(logsEntryBase64).CopyTo(row, 0);
+                        response += "000,{\"Mod\":\"Log\",\"NextLogEntry\":\"LogRow\",\"Data\":\"" + Convert.ToBase64String(row) + "\"}";
                     }
                     else
                     {
-                        // Cannot send additional logging information -> Status - 018
-                        response += "018,";
+                        // Cannot send additional logging information -> Status - 007 End of File
+                        response += "007,";
                     }
                 }
             }
@@ -113,7 +126,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
 
         /// <summary>
         /// Matches against every session, so if several share a name the last match is the one
-        /// selected. This requires an open date-range query.
+        /// selected. The session is read from its header on.
         /// </summary>
         private string OpenLog(JObject accountObject, string messageID) {
             string id = (string)accountObject["SessionId"];
@@ -121,31 +134,26 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
 
             string response = string.Empty;
             // Find requested LogsEntry using giben base64 encoded id.
-            if (!this.QueryOpened)
+            bool sessionFound = false;
+            for (int i = 0; i < this.Sessions.Count; i++)
             {
-                response = "62509," + messageID + ",001,001,002,";
+                if (Sessions[i].SessionName == id)
+                {
+                    sessionFound = true;
+                    this.SessionIndex = i;
+                }
+            }
+            response = "62509," + messageID + ",001,001,";
+            if (sessionFound == true)
+            {
+                response += "000,";
+                this.SessionsQueryOpened = true;
+                this.headerSent = false;
+                this.Sessions[SessionIndex].LogEntryIndex = 0;
             }
             else
             {
-                bool sessionFound = false;
-                for (int i = 0; i < this.Sessions.Count; i++)
-                {
-                    if (Sessions[i].SessionName == id)
-                    {
-                        sessionFound = true;
-                        this.SessionIndex = i;
-                    }
-                }
-                response = "62509," + messageID + ",001,001,";
-                if (sessionFound == true)
-                {
-                    response += "000,";
-                    this.SessionsQueryOpened = true;
-                }
-                else
-                {
-                    response += "018,";
-                }
+                response += "018,";
             }
           
             return response;
@@ -167,16 +175,17 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
                 {
                     if (this.SessionIndex >= 0 && this.SessionIndex < this.SessionsInQueryRange.Count)
                     {
-                        // The payload after the status begins with ":" here, unlike the other
-                        // replies.
+                        // One session per reply: Data maps its name to its number of entries.
+                        ILoggingSession session = this.SessionsInQueryRange[this.SessionIndex];
                         response = "62509," + messageID + ",001,001,000," +
-                            ":{\"Mod\":\"Log\",\"NextSessionByDateRange\":\"" + this.SessionsInQueryRange[this.SessionIndex].SessionName + "\"}";
+                            "{\"Mod\":\"Log\",\"NextSessionByDateRange\":1,\"Data\":{\"" + session.SessionName + "\":" + session.LogEntries.Count +
+                            "},\"NumRecs\":" + session.LogEntries.Count + "}";
                         this.SessionIndex++;
                     }
                     else
                     {
                         this.SessionIndex = -1; // Reset the session index here because we've invoked the last session has been retrieved by session query.
-                        response = "62509," + messageID + ",001,001,018,";
+                        response = "62509," + messageID + ",001,001,007,";
                     }
                 }
             }
@@ -213,6 +222,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
                 {
                     response = "62509," + messageID + ",001,001,000,";
                     this.QueryOpened = true;
+                    this.SessionIndex = 0;
                 }
                 else
                 {
@@ -249,6 +259,30 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
             }
             return response;
         }
+        /// <summary>
+        /// Each fault code logged, with the time it was last logged.
+        /// </summary>
+        private string GetFaultCodes(string messageID) {
+            Dictionary<string, uint> latest = new Dictionary<string, uint>();
+            foreach (ILoggingSession session in Sessions)
+            {
+                foreach (LogEntry entry in session.LogEntries)
+                {
+                    string code = new string(entry.FaultCode).TrimEnd('\0');
+                    if (code != string.Empty && (!latest.ContainsKey(code) || latest[code] < entry.UTCDateAndTime))
+                    {
+                        latest[code] = entry.UTCDateAndTime;
+                    }
+                }
+            }
+            JArray codes = new JArray();
+            foreach (KeyValuePair<string, uint> code in latest)
+            {
+                codes.Add(new JObject(new JProperty("Code", code.Key), new JProperty("Date", code.Value)));
+            }
+            return "62509," + messageID + ",001,001,000,{\"Mod\":\"Log\",\"FaultCodes\":" + codes.ToString(Newtonsoft.Json.Formatting.None) + "}";
+        }
+
         private JObject ExtractMessage(string ic)
         {
             int begin = ic.IndexOf("{");

@@ -21,8 +21,8 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
         public int LogEntryIndex { get; set; }
 
         /// <summary>
-        /// Returns an empty string once every entry has been read; the index is never reset here,
-        /// so a session can be read through only once.
+        /// Returns an empty string once every entry has been read; opening the session again sets
+        /// the index back to the first entry.
         /// </summary>
         public string GetNextLogEntry() {
             string response = string.Empty;
