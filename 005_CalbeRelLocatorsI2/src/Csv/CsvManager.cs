@@ -13,24 +13,25 @@ namespace CalbeRel.Locators.I2.Csv
 
         public CsvManager()
         {
-            // Maps the session's time-zone index to its UTC offset in seconds. For example, index
-            // 9 is -(10800 + 1800) = -12600, which is -3:30. Indexes run 0..38, and the reader
-            // uses them to undo the offset on row times.
+            // Maps the session's time-zone index to its UTC offset in seconds, in the order of the
+            // labels in SessionID.UTCTimeZones. For example, index 10 is -(10800 + 1800) = -12600,
+            // which is -3:30. Indexes run 0..38, and the reader uses them to undo the offset on
+            // row times.
             UTCTimeZoneOffsetsInSeconds = new Dictionary<int, int>
                                        {
                                            {0, -(12*60*60)},
                                            { 1, -(11*60*60)},
                                            { 2, -(10*60*60)},
-                                           { 3, -(9*60*60)},
-                                           { 4, -(8*60*60)},
-                                           { 5, -(7*60*60)},
-                                           { 6, -(6*60*60)},
-                                           { 7, -(5*60*60)},
-                                           { 8, -(4*60*60)},
-                                           { 9, -((3*60*60)+(30*60))},
-                                           { 10, -(3*60*60)},
-                                           { 11, -(2*60*60)},
-                                           { 12, -(12*60*60)},  //static - should not be used!
+                                           { 3, -((9*60*60)+(30*60))},
+                                           { 4, -(9*60*60)},
+                                           { 5, -(8*60*60)},
+                                           { 6, -(7*60*60)},
+                                           { 7, -(6*60*60)},
+                                           { 8, -(5*60*60)},
+                                           { 9, -(4*60*60)},
+                                           { 10, -((3*60*60)+(30*60))},
+                                           { 11, -(3*60*60)},
+                                           { 12, -(2*60*60)},
                                            { 13, -(1*60*60)},
                                            { 14, 0},
                                            { 15, 1*60*60},
@@ -77,7 +78,7 @@ namespace CalbeRel.Locators.I2.Csv
             fileWriter = new System.IO.StreamWriter(fileStream);
 
             CreateHeader(session, fileWriter, culture);
-            CreateLogEntries(logEntries, fileWriter, culture);
+            CreateLogEntries(logEntries, session.UTCTimeZone, fileWriter, culture);
 
             fileWriter.Flush();
             fileWriter.Close();
@@ -96,7 +97,7 @@ namespace CalbeRel.Locators.I2.Csv
             fileWriter = new System.IO.StreamWriter(stringStream);
 
             CreateHeader(session, fileWriter, culture);
-            CreateLogEntries(logEntries, fileWriter, culture);
+            CreateLogEntries(logEntries, session.UTCTimeZone, fileWriter, culture);
 
             fileWriter.Flush();
             fileWriter.Close();
@@ -131,9 +132,7 @@ namespace CalbeRel.Locators.I2.Csv
                 return false;
             }
 
-            ExtractLogFileData(csvLines, ref session, ref logEntries, culture);
-
-            return true;
+            return ExtractLogFileData(csvLines, ref session, ref logEntries, culture);
         }
 
         /// <summary>
@@ -568,7 +567,7 @@ namespace CalbeRel.Locators.I2.Csv
             return data;
         }
 
-        private void CreateLogEntries(List<LogEntry> logEntries, System.IO.StreamWriter fileWriter, CultureInfo culture)
+        private void CreateLogEntries(List<LogEntry> logEntries, int utcTimeZone, System.IO.StreamWriter fileWriter, CultureInfo culture)
         {
             // The first entry's health and calibration statuses are the baseline. An empty list
             // throws ArgumentOutOfRangeException here.
@@ -581,7 +580,8 @@ namespace CalbeRel.Locators.I2.Csv
             {
                 string line = string.Empty;
 
-                DateTime logEntryDateTime = UnixTime.convertFromUnix(logEntry.UTCDateAndTime);
+                // Rows carry the session's local ("Offset") time, which the reader turns back into UTC.
+                DateTime logEntryDateTime = UnixTime.convertFromUnix(logEntry.UTCDateAndTime).AddSeconds(UTCTimeZoneOffsetsInSeconds[utcTimeZone]);
 
                 line += string.Format("{0},{1},", logEntryDateTime.ToString("HH:mm:ss"), logEntryDateTime.Date.ToString("dd/MM/yyyy"));
 
@@ -702,22 +702,22 @@ namespace CalbeRel.Locators.I2.Csv
 
             fileWriter.WriteLine(string.Format("File Length,{0}", session.FileLength));
 
-            fileWriter.WriteLine(string.Format("Model,{0}", new string(session.Model)));
-            fileWriter.WriteLine(string.Format("SerialNo,{0}", new string(session.SerialNumber)));
-            fileWriter.WriteLine(string.Format("Firmware Ver,{0}", new string(session.FirmwareVersion)));
+            fileWriter.WriteLine(string.Format("Model,{0}", new string(session.Model).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("Serial No,{0}", new string(session.SerialNumber).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("Firmware Ver,{0}", new string(session.FirmwareVersion).TrimEnd('\0')));
 
             dateTime = UnixTime.convertFromUnix(session.CalibrationDue);
             fileWriter.WriteLine(string.Format("Cal Due,{0}", dateTime.Date.ToString("d", culture)));
-            var maintScheduler = (session.MaintenanceScheduler == Csv.Enumerations.MaintenanceScheduler.ON) ? "ON" : "OFF";
-            fileWriter.WriteLine(string.Format("Maint Remind Ctrl,{0}", maintScheduler));
+            var maintScheduler = (session.MaintenanceScheduler == Csv.Enumerations.MaintenanceScheduler.ON) ? "On" : "Off";
+            fileWriter.WriteLine(string.Format("Maintenance scheduler,{0}", maintScheduler));
 
-            fileWriter.WriteLine(string.Format("Company Name,{0}", new string(session.CompanyName)));
-            fileWriter.WriteLine(string.Format("Company Tel,{0}", new string(session.CompanyTelephone)));
-            fileWriter.WriteLine(string.Format("email,{0}", new string(session.Email)));
-            fileWriter.WriteLine(string.Format("Web,{0}", new string(session.CompanyWebAddress)));
-            fileWriter.WriteLine(string.Format("User ID,{0}", new string(session.UserName)));
-            fileWriter.WriteLine(string.Format("User Tel,{0}", new string(session.UserTelephone)));
-            fileWriter.WriteLine(string.Format("Notes,{0}", new string(session.Notes)));
+            fileWriter.WriteLine(string.Format("Company Name,{0}", new string(session.CompanyName).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("Company Telephone,{0}", new string(session.CompanyTelephone).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("email,{0}", new string(session.Email).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("Web,{0}", new string(session.CompanyWebAddress).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("User ID,{0}", new string(session.UserName).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("User Tel,{0}", new string(session.UserTelephone).TrimEnd('\0')));
+            fileWriter.WriteLine(string.Format("Notes,{0}", new string(session.Notes).TrimEnd('\0')));
 
             // The column order here is the split index order the reader uses, 0 to 21.
             fileWriter.WriteLine("Offset Time,Date,Health Check,Battery(%),Fault Code,Hazard,Swing,Mode,Locate Scale,Numeric signal,Overload Protetcion,Depth,Current,Unit,Line/Sonde,Latitude,Longitude,GPS Satellites,Point of Interest,Trigger release,Cal test,Comm");
