@@ -149,6 +149,11 @@ namespace CalbeRel.Locators.I2
         {
             if (stopThread)
             {
+                // a stopped thread leaves its sequence at the next check; wait for it to end
+                if (workerThread != null)
+                {
+                    workerThread.Join();
+                }
                 stopThread = false;
                 workerThread = new Thread(threadFunction);
                 workerThread.IsBackground = true;
@@ -629,7 +634,6 @@ namespace CalbeRel.Locators.I2
                 }
                 state = CommsState.Idle;
             }
-            stopThread = false;
         }
 
         /// <summary>
