@@ -59,7 +59,7 @@ namespace Tests.Db
                     UTCDateAndTime = UnixTime.convertToUnix(new DateTime(2024, 5, 1, 8, 0, i)),
                     HealthCheck = i == 0 ? HealthCheckStatus.TEST_NOT_PERFORMED : HealthCheckStatus.TEST_PASSED,
                     BatteryPercentage = (byte)(90 - i),
-                    FaultCode = "E12".ToCharArray(),
+                    FaultCode = "042".ToCharArray(),
                     Hazard = HazardStatus.HAZARD_ZONE_ON_ALARM_OFF,
                     DetectionMode = DetectionMode.TX_MANUAL,
                     DetectionFrequency = (DetectionFrequency)4,
@@ -122,16 +122,13 @@ namespace Tests.Db
         }
 
         [TestMethod]
-        public void ImportedCsvFilesFillTheDataTabOnceEach()
+        public void ImportedIseriesCsvFillsTheDataTabOnce()
         {
             string iseries = WriteIseriesCsv();
-            string dd = WriteDDCsv();
 
             Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(iseries, Culture));
-            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, Culture));
-            CollectionAssert.AreEqual(new[] { "000123", "100200" }, DataInterface.GetFleetLocatorList());
+            CollectionAssert.AreEqual(new[] { "000123" }, DataInterface.GetFleetLocatorList());
             Assert.AreEqual("750xf", DataInterface.GetModelName("000123"));
-            Assert.IsTrue(DataInterface.GetModelName("100200").Contains("DD"));
 
             DataTable activities = DataInterface.GetLocatorActivityList("000123");
             Assert.AreEqual(1, activities.Rows.Count);
@@ -141,42 +138,54 @@ namespace Tests.Db
             Assert.AreEqual("ann", (string)activity["UserId"]);
             Assert.AreEqual("2.1", (string)activity["FirmwareVer"]);
             Assert.AreEqual(new DateTime(2024, 5, 2, 8, 0, 0), (DateTime)activity["ActivityDate"]);
-            long iseriesId = (long)activity["ActivityId"];
-            Assert.AreEqual("sn000123_f003_020524", DataInterface.GetActivityName(iseriesId));
+            long id = (long)activity["ActivityId"];
+            Assert.AreEqual("sn000123_f003_020524", DataInterface.GetActivityName(id));
 
-            DataTable iseriesLogs = DataInterface.GetLocatorActivityContentList(iseriesId);
-            Assert.AreEqual(2, iseriesLogs.Rows.Count);
-            Assert.IsTrue((bool)iseriesLogs.Rows[0]["Hazard"]);
-            Assert.AreEqual("Power", iseriesLogs.Rows[0]["Mode"].ToString());
-            Assert.AreEqual("Yes/PAS", iseriesLogs.Rows[0]["Est"].ToString());
-            Assert.AreEqual(51.5, Convert.ToDouble(iseriesLogs.Rows[0]["Latitude"]), 1e-6);
-            Assert.AreEqual(string.Empty, iseriesLogs.Rows[1]["Depth"].ToString());
+            DataTable logs = DataInterface.GetLocatorActivityContentList(id);
+            Assert.AreEqual(2, logs.Rows.Count);
+            Assert.IsTrue((bool)logs.Rows[0]["Hazard"]);
+            Assert.AreEqual("Power", logs.Rows[0]["Mode"].ToString());
+            Assert.AreEqual("Yes/PAS", logs.Rows[0]["Est"].ToString());
+            Assert.AreEqual(51.5, Convert.ToDouble(logs.Rows[0]["Latitude"]), 1e-6);
+            Assert.AreEqual(string.Empty, logs.Rows[1]["Depth"].ToString());
 
-            long ddId = (long)DataInterface.GetLocatorActivityList("100200").Rows[0]["ActivityId"];
-            Assert.AreEqual(new DateTime(2025, 5, 1), Convert.ToDateTime(DataInterface.GetI2CalibrationDueDate(ddId)));
-            DataTable ddLogs = DataInterface.GetLocatorActivityContentList(ddId);
-            Assert.AreEqual(2, ddLogs.Rows.Count);
-            Assert.AreEqual(new DateTime(2024, 5, 1, 8, 0, 1), (DateTime)ddLogs.Rows[1]["LogDate"]);
-            Assert.AreEqual(14, int.Parse(ddLogs.Rows[1]["UTCTimeZone"].ToString()));
-            Assert.AreEqual((int)DetectionMode.TX_MANUAL, int.Parse(ddLogs.Rows[1]["DetectionMode"].ToString()));
-            Assert.AreEqual(1.25f, float.Parse(ddLogs.Rows[1]["Depth"].ToString()));
-            Assert.AreEqual("E12", ddLogs.Rows[1]["FaultCode"].ToString());
-
-            // A second import of the same files (null culture: the current one) adds nothing.
+            // A second import of the same file (null culture: the current one) adds nothing.
             CultureInfo current = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = Culture;
             try
             {
                 Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(iseries, null));
-                Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, null));
             }
             finally
             {
                 Thread.CurrentThread.CurrentCulture = current;
             }
             Assert.AreEqual(1, DataInterface.GetLocatorActivityList("000123").Rows.Count);
-            Assert.AreEqual(1, DataInterface.GetLocatorActivityList("100200").Rows.Count);
-            Assert.AreEqual(2, DataInterface.GetLocatorActivityContentList(ddId).Rows.Count);
+            Assert.AreEqual(2, DataInterface.GetLocatorActivityContentList(id).Rows.Count);
+        }
+
+        [TestMethod]
+        public void ImportedDDCsvFillsTheDataTabOnce()
+        {
+            string dd = WriteDDCsv();
+
+            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, Culture));
+            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, Culture));
+            CollectionAssert.AreEqual(new[] { "100200" }, DataInterface.GetFleetLocatorList());
+            Assert.IsTrue(DataInterface.GetModelName("100200").Contains("DD"));
+
+            DataTable activities = DataInterface.GetLocatorActivityList("100200");
+            Assert.AreEqual(1, activities.Rows.Count);
+            long id = (long)activities.Rows[0]["ActivityId"];
+            Assert.AreEqual(new DateTime(2025, 5, 1), Convert.ToDateTime(DataInterface.GetI2CalibrationDueDate(id)));
+
+            DataTable logs = DataInterface.GetLocatorActivityContentList(id);
+            Assert.AreEqual(2, logs.Rows.Count);
+            Assert.AreEqual(new DateTime(2024, 5, 1, 8, 0, 1), (DateTime)logs.Rows[1]["LogDate"]);
+            Assert.AreEqual(14, int.Parse(logs.Rows[1]["UTCTimeZone"].ToString()));
+            Assert.AreEqual((int)DetectionMode.TX_MANUAL, int.Parse(logs.Rows[1]["DetectionMode"].ToString()));
+            Assert.AreEqual(1.25f, float.Parse(logs.Rows[1]["Depth"].ToString()));
+            Assert.AreEqual("042", logs.Rows[1]["FaultCode"].ToString());
         }
 
         [TestMethod]
