@@ -148,6 +148,10 @@ namespace Tests.Db
             Assert.AreEqual("Yes/PAS", logs.Rows[0]["Est"].ToString());
             Assert.AreEqual(51.5, Convert.ToDouble(logs.Rows[0]["Latitude"]), 1e-6);
             Assert.AreEqual(string.Empty, logs.Rows[1]["Depth"].ToString());
+            string content = string.Empty, name = string.Empty;
+            DataInterface.CreateIseriesFileContentFromDb(id, ref content, ref name);
+            StringAssert.Contains(content, "SerialNo,000123");
+            StringAssert.Contains(content, "08:00:01,02/05/24,06,No,9,Radio,03,No,U1,L1,---,,");
 
             // A second import of the same file (null culture: the current one) adds nothing.
             CultureInfo current = Thread.CurrentThread.CurrentCulture;
