@@ -24,7 +24,6 @@ namespace Tests.Db
         private static CultureInfo DDCulture()
         {
             CultureInfo culture = (CultureInfo)Culture.Clone();
-            culture.DateTimeFormat.ShortTimePattern = "HH:mm:ss";
             return culture;
         }
         private string folder;

@@ -227,7 +227,6 @@ namespace Tests.LocatorsI2
             // The writer's fixed patterns are this culture's: dd/MM/yyyy, HH:mm:ss and ','.
             CultureInfo culture = (CultureInfo)CultureInfo.GetCultureInfo("en-GB").Clone();
             culture.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
-            culture.DateTimeFormat.ShortTimePattern = "HH:mm:ss";
             culture.DateTimeFormat.LongTimePattern = "HH:mm:ss";
             culture.TextInfo.ListSeparator = ",";
             string file = Path.GetTempFileName();

@@ -207,11 +207,11 @@ namespace CalbeRel.Locators.I2.Csv
                 if (splitString[0] != "Transfer Time")
                     return false;
 
-                // The date is rebuilt with the long date pattern "D" so that "f" (long date plus
-                // short time) can parse date and time together. The time text must therefore match
-                // the culture's short time pattern.
+                // The date is rebuilt with the long date pattern "D" so that "F" (long date plus
+                // long time) can parse date and time together, as the writer's HH:mm:ss and the log
+                // lines are read.
                 string dateString = aTempDate.ToString("D", culture) + " " + splitString[1];
-                aTempDate = DateTime.ParseExact(dateString, "f", culture);
+                aTempDate = DateTime.ParseExact(dateString, "F", culture);
 
                 session.TransferDateAndTime = UnixTime.convertToUnix(aTempDate);
 
@@ -234,7 +234,7 @@ namespace CalbeRel.Locators.I2.Csv
                     return false;
 
                 dateString = aTempDate.ToString("D", culture) + " " + splitString[1];
-                aTempDate = DateTime.ParseExact(dateString, "f", culture);
+                aTempDate = DateTime.ParseExact(dateString, "F", culture);
 
                 session.UTCDateAndTime = UnixTime.convertToUnix(aTempDate);
 
@@ -271,7 +271,7 @@ namespace CalbeRel.Locators.I2.Csv
                     return false;
 
                 dateString = aSessionDate.ToString("D", culture) + " " + splitString[1];
-                aSessionDate = DateTime.ParseExact(dateString, "f", culture);
+                aSessionDate = DateTime.ParseExact(dateString, "F", culture);
 
                 session.SessionDateAndTime = UnixTime.convertToUnix(aSessionDate);
 
