@@ -25,15 +25,19 @@ namespace Tests.CalMaster
             server.Dispose();
         }
 
-        static void Run(Task task)
+        /// <summary>
+        /// Runs the request on the thread pool: a synchronization context left on the test thread
+        /// (by a WinForms test) would never run the awaited continuations.
+        /// </summary>
+        static void Run(Func<Task> request)
         {
-            Assert.IsTrue(task.Wait(TimeSpan.FromSeconds(30)), "no answer in time");
+            Assert.IsTrue(Task.Run(request).Wait(TimeSpan.FromSeconds(30)), "no answer in time");
         }
 
         static HttpStatusCode? Register(string userName, string email)
         {
             DXShieldCalMasterUserRegistration registration = new DXShieldCalMasterUserRegistration();
-            Run(registration.RunAsync(email, "Ann", "Smith", userName, "Acme", "1 Road", "", "", "UK", "secret1"));
+            Run(() => registration.RunAsync(email, "Ann", "Smith", userName, "Acme", "1 Road", "", "", "UK", "secret1"));
             return registration.ResponseMessage?.StatusCode;
         }
 
@@ -44,15 +48,15 @@ namespace Tests.CalMaster
             Assert.IsNull(Register("ann", "other@example.com"), "a taken user name");
 
             DXShieldCalMasterUserValidator validator = new DXShieldCalMasterUserValidator();
-            Run(validator.RunAsync("ann", "secret1"));
+            Run(() => validator.RunAsync("ann", "secret1"));
             Assert.AreEqual(HttpStatusCode.OK, validator.ResponseMessage.StatusCode);
 
             validator = new DXShieldCalMasterUserValidator();
-            Run(validator.RunAsync("ann", "wrong12"));
+            Run(() => validator.RunAsync("ann", "wrong12"));
             Assert.IsNull(validator.ResponseMessage);
 
             DXShieldCalMasterGetCreditBalance balance = new DXShieldCalMasterGetCreditBalance();
-            Run(balance.RunAsync("ann"));
+            Run(() => balance.RunAsync("ann"));
             Assert.AreEqual(HttpStatusCode.OK, balance.ResponseMessage.StatusCode);
             Assert.AreEqual(0, balance.NumberOfCredits);
         }
@@ -63,11 +67,11 @@ namespace Tests.CalMaster
             Register("bob", "bob@example.com");
 
             DXShieldCalMasterForgotDetails known = new DXShieldCalMasterForgotDetails();
-            Run(known.RunAsync("bob@example.com"));
+            Run(() => known.RunAsync("bob@example.com"));
             Assert.AreEqual(HttpStatusCode.OK, known.ResponseMessage.StatusCode);
 
             DXShieldCalMasterForgotDetails unknown = new DXShieldCalMasterForgotDetails();
-            Run(unknown.RunAsync("nobody@example.com"));
+            Run(() => unknown.RunAsync("nobody@example.com"));
             Assert.IsNull(unknown.ResponseMessage);
         }
     }
