@@ -548,9 +548,7 @@ namespace CalbeRel.Transmitters
                 }
                 if (result == StateHelperResult.Failure)
                 {
-                    // A reply timeout here returns to Idle without setting transferFinished, so
-                    // isFinished() stays false.
-                    setNextState(CommsState.Idle);
+                    abort();
                     sendFeedbackMessage("Timeout waiting for etx in state_GetDeviceID", Feedback.Type.Error);
                 }
             }
@@ -1005,9 +1003,7 @@ namespace CalbeRel.Transmitters
                 result = stateHelper_SendCommand(command);
                 if (result == StateHelperResult.Success)
                 {
-                    // This expression computes (100 * index + 1) / count, not 100 * (index + 1) /
-                    // count, so the percentage lags by one line; the final 100 is sent separately.
-                    sendFeedbackProgress("Written", (int)(100.0 * currentWritePlanIndex + 1) / writePlan.lines.Count);
+                    sendFeedbackProgress("Written", (int)(100.0 * (currentWritePlanIndex + 1) / writePlan.lines.Count));
                     currentWritePlanIndex++;
                     if (currentWritePlanIndex > (writePlan.lines.Count - 1))
                     {
@@ -1173,17 +1169,14 @@ namespace CalbeRel.Transmitters
                     // Report any errors
                     if (validLine == false)
                     {
-                        sendFeedbackProgress("Verification Failed", (int)(100.0 * currentVerifyIndex + 1) / firmwareFile.lines.Count);
+                        sendFeedbackProgress("Verification Failed", (int)(100.0 * (currentVerifyIndex + 1) / firmwareFile.lines.Count));
                         sendFeedbackMessage("Verification Failed at line " + (currentVerifyIndex + 1), Feedback.Type.Error);
-                        // After a failure the index goes up here and again below, so the line
-                        // after a failed one is never checked. Verification failures are reported
-                        // but never abort; the machine still goes on to the config fuses and runs
-                        // the firmware.
-                        currentVerifyIndex++;
+                        // Verification failures are reported but never abort; the machine still
+                        // goes on to the config fuses and runs the firmware.
                     }
 
                     // Should be displayed okay
-                    sendFeedbackProgress("Verified", (int)(100.0 * currentVerifyIndex + 1) / firmwareFile.lines.Count);
+                    sendFeedbackProgress("Verified", (int)(100.0 * (currentVerifyIndex + 1) / firmwareFile.lines.Count));
 
                     // Either way, move onto next line of hex file
                     currentVerifyIndex++;
@@ -1302,7 +1295,7 @@ namespace CalbeRel.Transmitters
                     result = stateHelper_SendCommand(command);
                     if (result == StateHelperResult.Success)
                     {
-                        sendFeedbackProgress("Config", (int)(100.0 * currentConfigIndex + 1) / firmwareFile.lines.Count);
+                        sendFeedbackProgress("Config", (int)(100.0 * (currentConfigIndex + 1) / firmwareFile.lines.Count));
                         currentConfigIndex++;
                         if (currentConfigIndex > (firmwareFile.lines.Count - 1))
                         {

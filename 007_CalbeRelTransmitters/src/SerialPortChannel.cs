@@ -83,7 +83,7 @@ namespace CalbeRel.Transmitters
                 Console.WriteLine("  Exception in Serial port settings:  " + ex.Message);
                 return false;
             }
-            return true;
+            return IsOpen;
         }
 
         /// <summary>

@@ -447,9 +447,6 @@ namespace CalbeRel.Transmitters
                 transSetUserInfo = false;
                 transGetUserInfo = false;
             }
-            // Setting this back to false after the loop ends means StartThread will not create a
-            // new thread unless StopThread is called again.
-            stopThread = false;
         }
 
         /// <summary>
