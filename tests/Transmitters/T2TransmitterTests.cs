@@ -109,7 +109,7 @@ namespace Tests.Transmitters
         [TestMethod]
         public void UserInfoIsSetAndReadBack()
         {
-            Request(() => t2.setUserInfo("Alrinor Hire/Unit 4"));
+            Request(() => t2.setUserInfo("Depot 7/Unit 4"));
             Request(() => t2.getUserInfo(1));
 
             T2MessageResponse response = Response(MessageTracker.MessageType.GetUserInfo);
@@ -144,7 +144,7 @@ namespace Tests.Transmitters
         [TestMethod]
         public void ErrorCodeInAReplyIsReportedAsAnError()
         {
-            Request(() => t2.setUserInfo("Alrinor Hire"));
+            Request(() => t2.setUserInfo("Depot 7"));
             Request(() => t2.getUserInfo(3));
 
             StringAssert.Contains(Error().message, "Error <InvalidPayload> in state_GetUserInfo");
