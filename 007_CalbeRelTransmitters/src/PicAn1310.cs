@@ -141,6 +141,7 @@ namespace CalbeRel.Transmitters
                     case CommsState.Idle:
                         if (transTransferFirmware == true)
                         {
+                            transTransferFirmware = false;
                             retryCount = 0;
                             gotStxReply = false;
                             setNextState(CommsState.SyncBaudrate);
@@ -212,10 +213,6 @@ namespace CalbeRel.Transmitters
 
                    
                 }       // switch (state)
-
-                // The start request is cleared after every pass, so a transferFirmware() call only
-                // starts a transfer if it is seen while the machine is Idle on the next pass.
-                transTransferFirmware = false;
             }       // while(true)
         }
 

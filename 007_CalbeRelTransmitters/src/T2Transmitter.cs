@@ -358,15 +358,15 @@ namespace CalbeRel.Transmitters
                     // idle can go to other states.  Idle is entered at the end of a sequence once clean up has completed
                     case CommsState.Idle:
                         // If several flags are set at once, the last matching setNextState wins,
-                        // and the others are cleared below or left pending.
+                        // and the others are cleared.
                         if (transEnquiry)
                         {
                             transEnquiry = false;
                             setNextState(CommsState.Enquiry);
                         }
-                        // This flag is cleared at the bottom of the loop, not here.
                         if (transGetSettings)
                         {
+                            transGetSettings = false;
                             setNextState(CommsState.GetSettings);
                         }
                         if (transSetSettings)
@@ -381,22 +381,27 @@ namespace CalbeRel.Transmitters
                         }
                         if (transLogon)
                         {
+                            transLogon = false;
                             setNextState(CommsState.Logon);
                         }
                         if (transSelfTest)
                         {
+                            transSelfTest = false;
                             setNextState(CommsState.SelfTest);
                         }
                         if (transExit)
                         {
+                            transExit = false;
                             setNextState(CommsState.Exit);
                         }
                         if (transSetUserInfo)
                         {
+                            transSetUserInfo = false;
                             setNextState(CommsState.SetUserInfo);
                         }
                         if (transGetUserInfo)
                         {
+                            transGetUserInfo = false;
                             setNextState(CommsState.GetUserInfo);
                         }
                         // ignore other transitions in this state
@@ -438,14 +443,6 @@ namespace CalbeRel.Transmitters
                         state_GetUserInfo();
                         break;
                 }
-
-                // clear the transition if they were not serviced
-                transGetSettings = false;
-                transLogon = false;
-                transSelfTest = false;
-                transExit = false;
-                transSetUserInfo = false;
-                transGetUserInfo = false;
             }
         }
 

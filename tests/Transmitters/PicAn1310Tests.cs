@@ -47,9 +47,7 @@ namespace Tests.Transmitters
         }
 
         /// <summary>
-        /// Starts the transfer and waits until the bootloader sends. The start takes effect only while it is
-        /// Idle, and its worker drops a start set just after its Idle check (it clears the flag at the bottom
-        /// of every pass), so the start is made again until something is sent.
+        /// Starts the transfer once the bootloader is Idle (before that it refuses), then waits until it sends.
         /// </summary>
         private void Transfer(PicAn1310 bootLoader, string[] hexLines, bool writeConfig)
         {
@@ -59,7 +57,8 @@ namespace Tests.Transmitters
             Assert.IsTrue(hex.readFile(file));
             File.Delete(file);
             int sent = framesSent;
-            Assert.IsTrue(WaitUntil(() => { if (framesSent > sent) return true; bootLoader.transferFirmware(hex, writeConfig); return false; }), "transfer never started");
+            Assert.IsTrue(WaitUntil(() => bootLoader.transferFirmware(hex, writeConfig)), "bootloader never idle");
+            Assert.IsTrue(WaitUntil(() => framesSent > sent), "transfer never started");
         }
 
         private void WaitForUpgradeComplete()

@@ -48,14 +48,13 @@ namespace Tests.Transmitters
         }
 
         /// <summary>
-        /// Makes the call and waits until the host sends. A call takes effect only while the host is Idle, and
-        /// its worker drops some requests set just after its Idle check (it clears their flags at the bottom of
-        /// its loop), so the call is made again until something is sent.
+        /// Makes the call once the host is Idle (before that it refuses), then waits until the host sends.
         /// </summary>
         private void Request(Func<bool> call)
         {
             int sent = framesSent;
-            Assert.IsTrue(WaitUntil(() => { if (framesSent > sent) return true; call(); return false; }), "request never sent");
+            Assert.IsTrue(WaitUntil(call), "host never idle");
+            Assert.IsTrue(WaitUntil(() => framesSent > sent), "request never sent");
         }
 
         private T2MessageResponse Response(MessageTracker.MessageType type)
