@@ -17,15 +17,6 @@ namespace Tests.Db
     {
         private static readonly CultureInfo Culture = new CultureInfo("en-GB");
 
-        /// <summary>
-        /// CsvManager writes fixed dd/MM/yyyy dates, HH:mm:ss times and ','; it reads with the
-        /// culture's patterns, so DD files are read with a culture of these patterns.
-        /// </summary>
-        private static CultureInfo DDCulture()
-        {
-            CultureInfo culture = (CultureInfo)Culture.Clone();
-            return culture;
-        }
         private string folder;
 
         [TestInitialize]
@@ -119,7 +110,7 @@ namespace Tests.Db
         {
             string name = Path.Combine(folder, "dd.CSV");
             CultureInfo current = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = DDCulture();
+            Thread.CurrentThread.CurrentCulture = Culture;
             try
             {
                 new CsvManager().CreateCsvFile(name, Session("100200", 14), Entries());
@@ -183,8 +174,8 @@ namespace Tests.Db
         {
             string dd = WriteDDCsv();
 
-            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, DDCulture()));
-            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, DDCulture()));
+            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, Culture));
+            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(dd, Culture));
             CollectionAssert.AreEqual(new[] { "100200" }, DataInterface.GetFleetLocatorList());
             Assert.IsTrue(DataInterface.GetModelName("100200").Contains("DD"));
 

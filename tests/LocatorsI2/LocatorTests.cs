@@ -225,7 +225,7 @@ namespace Tests.LocatorsI2
             SimulatedLocator sim = new SimulatedLocator();
             var simulated = sim.Model.Logging.Sessions[0];
             // The writer's fixed patterns are this culture's: dd/MM/yyyy, HH:mm:ss and ','.
-            CultureInfo culture = (CultureInfo)CultureInfo.GetCultureInfo("en-GB").Clone();
+            CultureInfo culture = new CultureInfo("en-GB", false);
             culture.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
             culture.DateTimeFormat.LongTimePattern = "HH:mm:ss";
             culture.TextInfo.ListSeparator = ",";
