@@ -3,8 +3,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Fonts;
-using LcNetDriver;
-using Selmedex.ImpchkEditor;
 using System.Windows;
 
 namespace Selmedex.CalibrationCertificate
@@ -28,6 +26,13 @@ namespace Selmedex.CalibrationCertificate
         public void GenerateCertificate(PdfPage page) {
             // Ez kell a pdf-generaláshoz
             GlobalFontSettings.DefaultFontEncoding = PdfFontEncoding.Unicode;
+            // Windows fonts are used where the system has them; elsewhere a font file of the
+            // machine stands in. PDFsharp takes its resolvers only once.
+            if (GlobalFontSettings.FallbackFontResolver == null)
+            {
+                GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+                GlobalFontSettings.FallbackFontResolver = new CertificateFontResolver();
+            }
 
             // This name is built but never written to, so no temporary file is created here.
             string tempFileName = String.Format("{0}_tempfile.pdf", Guid.NewGuid().ToString("D").ToUpper());
@@ -66,18 +71,18 @@ namespace Selmedex.CalibrationCertificate
 
             // Every font used later is created once here; changing a size moves text only
             // vertically within the fixed rows, so rows spaced 13 apart suit 10-point text.
-            XFont fontAlrinor = new XFont("Arial", 20, XFontStyle.Regular);
-            XFont fontCalibration = new XFont("Arial", 20, XFontStyle.Bold);
-            XFont fontCert = new XFont("Arial", 12, XFontStyle.Bold);
-            XFont fontNormal = new XFont("Arial", 10, XFontStyle.Regular);
-            XFont fontNormalBold = new XFont("Arial", 10, XFontStyle.Bold);
+            XFont fontAlrinor = new XFont("Arial", 20, XFontStyleEx.Regular);
+            XFont fontCalibration = new XFont("Arial", 20, XFontStyleEx.Bold);
+            XFont fontCert = new XFont("Arial", 12, XFontStyleEx.Bold);
+            XFont fontNormal = new XFont("Arial", 10, XFontStyleEx.Regular);
+            XFont fontNormalBold = new XFont("Arial", 10, XFontStyleEx.Bold);
             // Wingdings maps characters to symbols, so the glyphs drawn below print as check-box
             // marks rather than as the letters typed.
-            XFont fontWingdingsSimple = new XFont("WingDings", 10, XFontStyle.Regular);
-            XFont fontWingdingsBold = new XFont("WingDings", 10, XFontStyle.Bold);
-            XFont smallFont = new XFont("Arial", 8, XFontStyle.Regular);
-            XFont zipCode = new XFont("Arial", 6, XFontStyle.Regular);
-            XFont zipCodeBold = new XFont("Arial", 6, XFontStyle.Bold);
+            XFont fontWingdingsSimple = new XFont("WingDings", 10, XFontStyleEx.Regular);
+            XFont fontWingdingsBold = new XFont("WingDings", 10, XFontStyleEx.Bold);
+            XFont smallFont = new XFont("Arial", 8, XFontStyleEx.Regular);
+            XFont zipCode = new XFont("Arial", 6, XFontStyleEx.Regular);
+            XFont zipCodeBold = new XFont("Arial", 6, XFontStyleEx.Bold);
 
             // Each layout rectangle starts at the text origin and is page-sized, so with TopLeft
             // alignment only the x and y act as an anchor and long lines are not wrapped.

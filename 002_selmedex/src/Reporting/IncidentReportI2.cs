@@ -4,6 +4,7 @@ using System.Linq;
 using System.Data;
 using CalbeRel.Locators.I2;
 using CalbeRel.Locators.I2.Csv;
+using CalbeRel.Locators.I2.Csv.Enumerations;
 using Selmedex.Enumerations;
 using selmedex.StringTables;
 
@@ -182,9 +183,8 @@ namespace Selmedex.Reporting
                 "Tx 131kHz", "Tx 33kHz", "Tx 8kHz", "Tx 640Hz", "Tx 512Hz", "Sonde Sum", "Sonde 33kHz",
                 "Sonde 8kHz", "Sonde 640Hz", "Sonde 512Hz"
             };
-            string[] criteriaNames = {"Power", "Radio", "Auto", "Transmitter"};
-            // Only criteriaNames[1..3] are written, because the loop skips index 0. That is why
-            // the criteria array positions line up with Radio, Auto and Transmitter at 1 to 3.
+            string[] criteriaNames = {"None", "Power", "Radio", "Auto", "Transmitter"};
+            // The loop skips index 0, so criteriaNames[1..4] line up with the criteria arrays.
             GenerateCriteriaTable( ds, criteriaNames, criteriaGood, criteriaAverage );
             // Unlike the incident-period counts, these counts cover the whole incident day.
             GenerateCriteriaTableModeCounts( masterActivityLog );
@@ -252,10 +252,10 @@ namespace Selmedex.Reporting
                         int detectionFreq = int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( detectionMode )
                         {
-                            case (byte)Mode.PWR:
-                            case (byte)Mode.RAD:
-                            case (byte)Mode.AUT:
-                            case (byte)Mode.TX:
+                            case (byte)DetectionMode.POWER:
+                            case (byte)DetectionMode.RADIO:
+                            case (byte)DetectionMode.PASSIVE_AUTO:
+                            case (byte)DetectionMode.TX_AUTO:
                                 // The base modes are stored shifted up by one, so that 0 stays
                                 // free to mean "no known mode" in the timeline.
                                 timelineEntries[index].Mode = detectionMode + 1;
@@ -672,22 +672,22 @@ namespace Selmedex.Reporting
                 int mode = int.Parse( row[ "DetectionMode" ].ToString( ) );
                 switch( mode )
                 {
-                    case ( int )Mode.PWR:
+                    case ( int )DetectionMode.POWER:
                         dayUseModeCounts[ "power" ]++;
                         break;
-                    case (int)Mode.RAD:
+                    case (int)DetectionMode.RADIO:
                         dayUseModeCounts[ "radio" ]++;
                         break;
-                    case ( int )Mode.AUT:
+                    case ( int )DetectionMode.PASSIVE_AUTO:
                         dayUseModeCounts[ "auto" ]++;
                         break;
-                    case (int)Mode.TX:
+                    case (int)DetectionMode.TX_AUTO:
                         dayUseModeCounts[ "tx" ]++;
                         // Transmitter rows with no frequency are recorded as the automatic
                         // transmitter entry.
                         transmitterCounts[ "txauto" ]++;
                         break;
-                    case (int)Mode.TA:
+                    case (int)DetectionMode.TX_MANUAL:
                         dayUseModeCounts[ "tx" ]++;
                         var freq = ( int )int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         // Frequency codes outside 3 to 7 still count toward "tx" but toward no
@@ -711,7 +711,7 @@ namespace Selmedex.Reporting
                                 break;
                         }
                         break;
-                    case (int)Mode.TXID:
+                    case (int)DetectionMode.SONDE:
                         dayUseModeCounts[ "sonde" ]++;
                         break;
                 }
@@ -726,29 +726,30 @@ namespace Selmedex.Reporting
         {
             DateTime startTime = IncidentTime - new TimeSpan( 0, IncidentMinutes, 0 );
             DateTime endTime = IncidentTime + new TimeSpan( 0, IncidentMinutes, 0 );
+            var csvManager = new CsvManager();
             foreach ( DataRow row in data.Rows )
             {
                 var dataRowTime = (DateTime)row[ "LogDate" ];
-                // LogDate is compared here as stored, with no timezone offset applied, unlike the
-                // timeline filter.
+                // LogDate is stored in UTC, so the zone offset is applied as in the timeline filter.
+                dataRowTime = dataRowTime.AddSeconds( csvManager.UTCTimeZoneOffsetsInSeconds[ int.Parse( row[ "UTCTimeZone" ].ToString() ) ] );
                 if ( dataRowTime >= startTime && dataRowTime <= endTime )
                 {
                     int mode = int.Parse( row[ "DetectionMode" ].ToString( ) );
                     switch( mode )
                     {
-                        case (int)Mode.PWR:
+                        case (int)DetectionMode.POWER:
                             incidentPeriodModeCounts[ "Power" ]++;
                             break;
-                        case (int)Mode.RAD:
+                        case (int)DetectionMode.RADIO:
                             incidentPeriodModeCounts[ "Radio" ]++;
                             break;
-                        case (int)Mode.AUT:
+                        case (int)DetectionMode.PASSIVE_AUTO:
                             incidentPeriodModeCounts[ "Auto" ]++;
                             break;
-                        case (int)Mode.TX:
+                        case (int)DetectionMode.TX_AUTO:
                             incidentPeriodModeCounts[ "Tx Auto" ]++;
                             break;
-                        case (int)Mode.TA:
+                        case (int)DetectionMode.TX_MANUAL:
                             var freq = (int)int.Parse( row["DetectionFrequency"].ToString( ) );
                             switch( freq )
                             {
@@ -769,7 +770,7 @@ namespace Selmedex.Reporting
                                     break;
                             }
                             break;
-                        case (int)Mode.TXID:
+                        case (int)DetectionMode.SONDE:
                             var freq2 = (int)int.Parse( row["DetectionFrequency"].ToString() );
                             switch( freq2 )
                             {
@@ -803,22 +804,22 @@ namespace Selmedex.Reporting
                 int mode = int.Parse( row[ "DetectionMode" ].ToString( ) );
                 switch( mode )
                 {
-                    case (int) Mode.PWR:
+                    case (int) DetectionMode.POWER:
                         criteriaModeCounts[ "Power" ]++;
                         break;
-                    case (int) Mode.RAD:
+                    case (int) DetectionMode.RADIO:
                         criteriaModeCounts[ "Radio" ]++;
                         break;
-                    case (int) Mode.AUT:
+                    case (int) DetectionMode.PASSIVE_AUTO:
                         criteriaModeCounts[ "Auto" ]++;
                         break;
-                    case (int) Mode.TX:
+                    case (int) DetectionMode.TX_AUTO:
                         criteriaModeCounts[ "Tx Auto" ]++;
                         // Counted in both the detail row and the sum row, so the sum row equals
                         // the total of its own subgroup.
                         criteriaModeCounts[ "Transmitter Sum" ]++;
                         break;
-                    case (int) Mode.TA:
+                    case (int) DetectionMode.TX_MANUAL:
                         criteriaModeCounts[ "Transmitter Sum" ]++;
                         var freq = (int)int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq )
@@ -840,7 +841,7 @@ namespace Selmedex.Reporting
                                 break;
                         }
                         break;
-                    case (int) Mode.TXID:
+                    case (int) DetectionMode.SONDE:
                         criteriaModeCounts[ "Sonde Sum" ]++;
                         var freq2 = (int)int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq2 )

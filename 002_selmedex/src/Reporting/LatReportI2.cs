@@ -105,6 +105,7 @@ namespace Selmedex.Reporting
             // Runs after TimeFrom and TimeTo are replaced, because the period string is built from
             // them.
             SetupStringList(ds, firstRow, numLogEntries, numActivityIds, averageScanTime, healthCheckCount);
+            SetupDoumentInformation(ds, firstRow);
             SetupLocatorInformation(ds, numLogEntries, numActivityIds, averageScanTime, healthCheckCount);
 
             // Clears counts left from an earlier call on the same instance. The transmitter and
@@ -158,6 +159,7 @@ namespace Selmedex.Reporting
             };
 
             var criteriaTableNames = new[] {
+                "None",
                 "Power",
                 "Radio",
                 "Auto",
@@ -184,8 +186,8 @@ namespace Selmedex.Reporting
         }
 
         /// <summary>
-        /// Writes one row per rated mode, starting at index 1 so Radio, Auto and Transmitter appear
-        /// while Power at index 0 does not. Poor is always written as 0.
+        /// Writes one row per rated mode, starting at index 1 so the "None" placeholder at index 0
+        /// is skipped. Poor is always written as 0.
         /// </summary>
         void CreateCriteriaTable(DataSet ds, string[] criteriaTableNames, int[] criteriaGood, int[] criteriaAverage)
         {

@@ -459,9 +459,7 @@ namespace Selmedex.ViewModels
             {
                 rpt.FileName = tempFileName;
                 rpt.MapType = MapReportType.Kml;
-                // The KML map queries by activity id, while the HTML map queries by serial number
-                // and date range.
-                res = rpt.CreateReport(QueryType.ActivityId);
+                res = rpt.CreateReport(QueryType.SerialNumberDateRange);
                 saveFileName = rpt.SerialNumber + ".kml";
                 ext = ".kml";
                 filter = "KML documents |*.kml";
