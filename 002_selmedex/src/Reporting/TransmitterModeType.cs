@@ -1,8 +1,7 @@
 namespace Selmedex.Reporting
 {
     /// <summary>
-    /// I-series timeline mode codes, numbered as the I-series incident-period pie: None, Power,
-    /// Radio, Auto, then the transmitter frequencies 33kHz, 8kHz, 640Hz and 512Hz.
+    /// The modes of an I-series incident timeline, in the order of the report's mode pie.
     /// </summary>
     public enum TransmitterModeType
     {
