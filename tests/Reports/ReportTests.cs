@@ -29,8 +29,7 @@ namespace Tests.Reports
     [TestClass]
     public class ReportTests
     {
-        private static readonly CultureInfo Culture = new CultureInfo("en-GB");
-        private static readonly CultureInfo DDCulture = DDFileCulture();
+        private static readonly CultureInfo Culture = FileCulture();
         private static readonly DateTime Day = new DateTime(2024, 5, 2);
         private static readonly DateTime LaterDay = new DateTime(2024, 5, 9);
         private static string folder;
@@ -51,11 +50,16 @@ namespace Tests.Reports
             Import(WriteDDCsv("100300", 1, Day.AddHours(7), 0, DetectionMode.POWER, DetectionMode.RADIO));
         }
 
-        /// <summary>CsvManager writes header times with seconds, which the reader parses with the short time pattern.</summary>
-        private static CultureInfo DDFileCulture()
+        /// <summary>
+        /// The day-first dates and times with seconds that CsvManager writes, in a culture of the
+        /// test's own (a named culture would be shared with other tests through Mono's cache).
+        /// </summary>
+        private static CultureInfo FileCulture()
         {
-            CultureInfo culture = (CultureInfo)Culture.Clone();
+            CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
             culture.DateTimeFormat.ShortTimePattern = "HH:mm:ss";
+            culture.DateTimeFormat.LongTimePattern = "HH:mm:ss";
             return culture;
         }
 
@@ -75,7 +79,7 @@ namespace Tests.Reports
 
         private static void Import(string file)
         {
-            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(file, file.Contains("dd") ? DDCulture : Culture), file);
+            Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(file, Culture), file);
         }
 
         /// <summary>One log a second from start; the first gpsFixes logs have a position.</summary>
@@ -132,7 +136,7 @@ namespace Tests.Reports
             }
             string name = Path.Combine(folder, "dd" + serial + "_" + index + ".CSV");
             CultureInfo current = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = DDCulture;
+            Thread.CurrentThread.CurrentCulture = Culture;
             try
             {
                 new CsvManager().CreateCsvFile(name, session, entries);
