@@ -77,6 +77,13 @@ namespace Tests.Reports
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
         }
 
+        [TestCleanup]
+        public void LeaveNoFormsContext()
+        {
+            // A shown form installs the WinForms synchronization context on the test thread.
+            SynchronizationContext.SetSynchronizationContext(null);
+        }
+
         private static void Import(string file)
         {
             Assert.IsTrue(DataInterface.ImportCsvFileToDatabase(file, Culture), file);
