@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Selmedex.DataModels;
-using Selmedex.Resources;
 
 namespace Selmedex
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 
-using Locators.R2Advanced;
 
 using Selmedex.ViewModels;
 

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using Locators.R2Advanced;
 using Selmedex.ViewModels.Interfaces;
 
 

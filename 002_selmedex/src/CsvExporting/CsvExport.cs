@@ -4,7 +4,6 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 
-using I2DataInterface;
 using CalbeRel.Locators.I2.Csv;
 using Selmedex.Csv;
 using CalbeRel.Locators.I2.Csv.Enumerations;

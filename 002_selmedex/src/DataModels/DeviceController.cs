@@ -7,7 +7,6 @@ using Selmedex.Data;
 using Selmedex.DataModels.Interfaces;
 using Selmedex.Enumerations;
 using Selmedex.Models.DDLocator.Configuration;
-using Selmedex.UserControls.T2.NetView.MPUI;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -488,8 +487,8 @@ namespace Selmedex.DataModels {
         /// <summary>
         /// Handles events sent from a transmitter.
         /// </summary>
-        public void TransmitterEvent(Feedback evt) {
-            if (evt.type == Feedback.Type.INFORMATION) {
+        public void TransmitterEvent(CalbeRel.Transmitters.Feedback evt) {
+            if (evt.type == CalbeRel.Transmitters.Feedback.Type.Information) {
                 if (evt.message == "COMMIT_OK") {
                 }
             }
@@ -865,9 +864,9 @@ namespace Selmedex.DataModels {
                     if (ConnectionType == ConnectionType.ISeries) {
                         // Any of the three log download states counts as download mode. This is
                         // only checked while connected as ISeries.
-                        if (ISeriesDataModel.LocatorCommsMode == LocatorCommsMode.LOGDOWNLOAD_EPOCH ||
-                            ISeriesDataModel.LocatorCommsMode == LocatorCommsMode.LOGDOWNLOAD_EVENT ||
-                            ISeriesDataModel.LocatorCommsMode == LocatorCommsMode.LOGDOWNLOAD_SETUP) {
+                        if (ISeriesDataModel.LocatorCommsMode == LocatorCommsMode.InDownloadMode ||
+                            ISeriesDataModel.LocatorCommsMode == LocatorCommsMode.Searching ||
+                            ISeriesDataModel.LocatorCommsMode == LocatorCommsMode.RetrievingFiles) {
                             DownloadMode = true;
                         } else {
                             DownloadMode = false;

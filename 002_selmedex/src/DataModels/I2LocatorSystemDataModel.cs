@@ -2,7 +2,6 @@ using System.Linq;
 using System.ComponentModel;
 
 using CalbeRel;
-using CalbeRel.Forms;
 using CalbeRel.Locators;
 using Selmedex.Enumerations;
 

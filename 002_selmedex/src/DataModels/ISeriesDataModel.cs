@@ -3,7 +3,6 @@ using System.Linq;
 using System.ComponentModel;
 
 using CalbeRel;
-using CalbeRel.Forms;
 using CalbeRel.Locators;
 using Selmedex.Enumerations;
 
@@ -31,7 +30,7 @@ namespace Selmedex.DataModels
         /// <summary>
         /// Only LocatorCommsStatus changes this, through the private setter of LocatorCommsMode.
         /// </summary>
-        private LocatorCommsMode locatorCommsMode = LocatorCommsMode.Disconnected;
+        private LocatorCommsMode locatorCommsMode = LocatorCommsMode.NotConnected;
         private int dateSearchStartFile = 0;
         private int dateSearchEndFile = 0;
         private string fileRange = string.Empty;
@@ -240,7 +239,7 @@ namespace Selmedex.DataModels
         {
             // A list requested from the button shows both sequences, for example old 1-20 and new
             // 21-35 give "1-20 & 21-35".
-            if (thelist.source == FileList.Source.FromButton)
+            if (thelist.source == FileList.Source.LocatorFileList)
             {
                 FileRange = string.Format("{0}-{1} & {2}-{3}",
                     thelist.oldFileStart,
@@ -251,7 +250,7 @@ namespace Selmedex.DataModels
 
             // For a time search only one range is kept, and the new sequence wins over the old one
             // when both have positive bounds.
-            if (thelist.source == FileList.Source.FromTime)
+            if (thelist.source == FileList.Source.DateSearchFileList)
             {
                 int start = 0;
                 int end = 0;
@@ -302,7 +301,7 @@ namespace Selmedex.DataModels
 
             // DownloadComplete becomes true only when a download was running and the mode has then
             // left DownloadingFiles.
-            if (LocatorCommsMode == LocatorCommsMode.DownloadingFiles)
+            if (LocatorCommsMode == LocatorCommsMode.RetrievingFiles)
             {
                 DownloadInProgress = true;
                 DownloadComplete = false;

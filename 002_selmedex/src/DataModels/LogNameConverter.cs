@@ -1,4 +1,3 @@
-using CalbeRel.Forms.LogTabs;
 using System;
 
 namespace Selmedex.DataModels

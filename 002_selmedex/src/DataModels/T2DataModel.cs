@@ -6,10 +6,8 @@ using System.Threading;
 
 namespace Selmedex.DataModels
 {
-    using Selmedex.WebApiClient;
-    using wclsurdr;
     using CalbeRel.Transmitters;
-    using CalbeRel.Transmitters.Interface;
+    using global::Transmitters.Interface;
 
     public partial class T2DataModel : INotifyPropertyChanged
     {
@@ -196,17 +194,17 @@ namespace Selmedex.DataModels
         }
 
         /// <summary>
-        /// INFO updates the progress text, e.g. "Writing 40%". ERROR resets the bar to 0, and
+        /// Progress updates the progress text, e.g. "Writing 40%". Error resets the bar to 0, and
         /// messages containing "2760" are not shown to the user.
         /// </summary>
         public void T2BootLoaderEvent(Feedback evt)
         {
-            if (evt.type == Feedback.Type.INFO)
+            if (evt.type == Feedback.Type.Progress)
             {
 
                 dataModel.SetFirmwareProgress(evt.message + " " + evt.progressPercent.ToString() + "%", evt.progressPercent);
             }
-            else if (evt.type == Feedback.Type.ERROR)
+            else if (evt.type == Feedback.Type.Error)
             {
                 dataModel.SetFirmwareProgress("Progress", 0);
 
@@ -215,7 +213,7 @@ namespace Selmedex.DataModels
                     System.Windows.MessageBox.Show(evt.message);
                 }
             }
-            else if (evt.type == Feedback.Type.DATACOMM)
+            else if (evt.type == Feedback.Type.Control)
             {
                 // firmware download has completed
                 if (evt.message == "UPGRADE_COMPLETE")
@@ -384,8 +382,8 @@ namespace Selmedex.DataModels
         /// </summary>
         void TransmitterCommandResponseEvent(T2MessageResponse response)
         {
-            if (response.msgType == MessageTracker.MessageType.SETTINGS &&
-                response.dataType == T2MessageResponse.Type.SETTINGS)
+            if (response.msgType == MessageTracker.MessageType.Enquiry &&
+                response.dataType == T2MessageResponse.Type.keyValueList)
             {
                 // Only FwVer, Model and Serial are used; other keys are ignored. Each value is
                 // copied to both this model and SelectedDevice.
@@ -417,23 +415,23 @@ namespace Selmedex.DataModels
                 this.EnquiryResponseReceived = true;
                 this.dataModel.OnPropertyChanged("SelectedDevice");
             }
-            else if (response.msgType == MessageTracker.MessageType.SETTINGS_CHUNK &&
-                response.dataType == T2MessageResponse.Type.SETTINGS)
+            else if (response.msgType == MessageTracker.MessageType.GetSettings &&
+                response.dataType == T2MessageResponse.Type.keyValueList)
             {
                 settingsChunk = (List<Setting>)response.data;
             }
-            else if (response.msgType == MessageTracker.MessageType.SET_SETTINGS &&
-                response.dataType == T2MessageResponse.Type.SETTINGS)
+            else if (response.msgType == MessageTracker.MessageType.SetSettings &&
+                response.dataType == T2MessageResponse.Type.keyValueList)
             {
                 //do nothing
             }
-            else if (response.msgType == MessageTracker.MessageType.RESET &&
-                response.dataType == T2MessageResponse.Type.ASCII)
+            else if (response.msgType == MessageTracker.MessageType.GetUserInfo &&
+                response.dataType == T2MessageResponse.Type.text)
             {
                 string result = (string)response.data;
             }
-            else if (response.msgType == MessageTracker.MessageType.TEST &&
-                response.dataType == T2MessageResponse.Type.SETTINGS)
+            else if (response.msgType == MessageTracker.MessageType.SelfTest &&
+                response.dataType == T2MessageResponse.Type.keyValueList)
             {
                 List<Setting> testSettings = (List<Setting>)response.data;
                 string message = "Self-Test results:\n\n";
@@ -454,12 +452,12 @@ namespace Selmedex.DataModels
         }
 
         /// <summary>
-        /// Only DATACOMM "COMMIT_OK" marks completion. Every non-DATACOMM feedback is shown in a
+        /// Only Control "COMMIT_OK" marks completion. Every non-Control feedback is shown in a
         /// message box.
         /// </summary>
         void TransmitterEvent(Feedback evt)
         {
-            if (evt.type == Feedback.Type.DATACOMM)
+            if (evt.type == Feedback.Type.Control)
             {
                 // firmware download has completed
                 if (evt.message == "COMMIT_OK")

@@ -6,6 +6,7 @@ using CalbeRel.Locators.I2;
 using CalbeRel.Locators.I2.Csv;
 using Selmedex.Enumerations;
 using selmedex.StringTables;
+using Mode = CalbeRel.Locators.I2.Csv.Enumerations.DetectionMode;
 
 namespace Selmedex.Reporting
 {
@@ -252,10 +253,10 @@ namespace Selmedex.Reporting
                         int detectionFreq = int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( detectionMode )
                         {
-                            case (byte)Mode.PWR:
-                            case (byte)Mode.RAD:
-                            case (byte)Mode.AUT:
-                            case (byte)Mode.TX:
+                            case (byte)Mode.POWER:
+                            case (byte)Mode.RADIO:
+                            case (byte)Mode.PASSIVE_AUTO:
+                            case (byte)Mode.TX_AUTO:
                                 // The base modes are stored shifted up by one, so that 0 stays
                                 // free to mean "no known mode" in the timeline.
                                 timelineEntries[index].Mode = detectionMode + 1;
@@ -672,22 +673,22 @@ namespace Selmedex.Reporting
                 int mode = int.Parse( row[ "DetectionMode" ].ToString( ) );
                 switch( mode )
                 {
-                    case ( int )Mode.PWR:
+                    case ( int )Mode.POWER:
                         dayUseModeCounts[ "power" ]++;
                         break;
-                    case (int)Mode.RAD:
+                    case (int)Mode.RADIO:
                         dayUseModeCounts[ "radio" ]++;
                         break;
-                    case ( int )Mode.AUT:
+                    case ( int )Mode.PASSIVE_AUTO:
                         dayUseModeCounts[ "auto" ]++;
                         break;
-                    case (int)Mode.TX:
+                    case (int)Mode.TX_AUTO:
                         dayUseModeCounts[ "tx" ]++;
                         // Transmitter rows with no frequency are recorded as the automatic
                         // transmitter entry.
                         transmitterCounts[ "txauto" ]++;
                         break;
-                    case (int)Mode.TA:
+                    case (int)Mode.TX_MANUAL:
                         dayUseModeCounts[ "tx" ]++;
                         var freq = ( int )int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         // Frequency codes outside 3 to 7 still count toward "tx" but toward no
@@ -711,7 +712,7 @@ namespace Selmedex.Reporting
                                 break;
                         }
                         break;
-                    case (int)Mode.TXID:
+                    case (int)Mode.SONDE:
                         dayUseModeCounts[ "sonde" ]++;
                         break;
                 }
@@ -736,19 +737,19 @@ namespace Selmedex.Reporting
                     int mode = int.Parse( row[ "DetectionMode" ].ToString( ) );
                     switch( mode )
                     {
-                        case (int)Mode.PWR:
+                        case (int)Mode.POWER:
                             incidentPeriodModeCounts[ "Power" ]++;
                             break;
-                        case (int)Mode.RAD:
+                        case (int)Mode.RADIO:
                             incidentPeriodModeCounts[ "Radio" ]++;
                             break;
-                        case (int)Mode.AUT:
+                        case (int)Mode.PASSIVE_AUTO:
                             incidentPeriodModeCounts[ "Auto" ]++;
                             break;
-                        case (int)Mode.TX:
+                        case (int)Mode.TX_AUTO:
                             incidentPeriodModeCounts[ "Tx Auto" ]++;
                             break;
-                        case (int)Mode.TA:
+                        case (int)Mode.TX_MANUAL:
                             var freq = (int)int.Parse( row["DetectionFrequency"].ToString( ) );
                             switch( freq )
                             {
@@ -769,7 +770,7 @@ namespace Selmedex.Reporting
                                     break;
                             }
                             break;
-                        case (int)Mode.TXID:
+                        case (int)Mode.SONDE:
                             var freq2 = (int)int.Parse( row["DetectionFrequency"].ToString() );
                             switch( freq2 )
                             {
@@ -803,22 +804,22 @@ namespace Selmedex.Reporting
                 int mode = int.Parse( row[ "DetectionMode" ].ToString( ) );
                 switch( mode )
                 {
-                    case (int) Mode.PWR:
+                    case (int) Mode.POWER:
                         criteriaModeCounts[ "Power" ]++;
                         break;
-                    case (int) Mode.RAD:
+                    case (int) Mode.RADIO:
                         criteriaModeCounts[ "Radio" ]++;
                         break;
-                    case (int) Mode.AUT:
+                    case (int) Mode.PASSIVE_AUTO:
                         criteriaModeCounts[ "Auto" ]++;
                         break;
-                    case (int) Mode.TX:
+                    case (int) Mode.TX_AUTO:
                         criteriaModeCounts[ "Tx Auto" ]++;
                         // Counted in both the detail row and the sum row, so the sum row equals
                         // the total of its own subgroup.
                         criteriaModeCounts[ "Transmitter Sum" ]++;
                         break;
-                    case (int) Mode.TA:
+                    case (int) Mode.TX_MANUAL:
                         criteriaModeCounts[ "Transmitter Sum" ]++;
                         var freq = (int)int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq )
@@ -840,7 +841,7 @@ namespace Selmedex.Reporting
                                 break;
                         }
                         break;
-                    case (int) Mode.TXID:
+                    case (int) Mode.SONDE:
                         criteriaModeCounts[ "Sonde Sum" ]++;
                         var freq2 = (int)int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq2 )

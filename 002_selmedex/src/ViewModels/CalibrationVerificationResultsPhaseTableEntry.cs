@@ -1,6 +1,5 @@
 using System.ComponentModel;
 
-using Selmedex.Helpers;
 using Selmedex.Enumerations;
 
 namespace Selmedex.ViewModels

@@ -21,7 +21,7 @@ namespace Selmedex.ViewModels
     /// The viewmodel used by the Data tab. Holds a list of serial numbers in the database.
     /// Holds a list of logcontents when serial number is chosen.
     /// </summary>
-    public class DataTabViewModel : BaseColleague, INotifyPropertyChanged
+    public class DataTabViewModel : BaseColleague, INotifyPropertyChanged, IColleague
     {
         #region Variables
 
@@ -302,7 +302,7 @@ namespace Selmedex.ViewModels
                     // Sends the first entry of the multi-selection, not SelectedLog; an empty list
                     // throws, and the exception is swallowed by the catch below.
                     Mediator.SendMessage(this, (object)selectedLogs[0]);
-                    Mediator.SendMessage(this, (int)MainViewModel.eTab.TAB_REPORTS);
+                    Mediator.SendMessage(this, (int)MainWindowViewModel.eTab.TAB_REPORTS);
                 }
                 else
                 {

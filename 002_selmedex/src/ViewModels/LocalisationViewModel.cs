@@ -13,7 +13,6 @@ namespace Selmedex.ViewModels
     using Selmedex.Commands;
     using Selmedex.DataModels;
     using Selmedex.ViewModels.Mediator;
-    using selmedex.Analysis_Programs;
     using selmedex.Properties;
     using selmedex.StringTables;
     using WPFLocalizeExtension.Engine;
@@ -23,7 +22,7 @@ namespace Selmedex.ViewModels
     /// language and the CSV culture and builds the help menu. Culture changes are passed to other
     /// colleagues through the mediator.
     /// </summary>
-    public class LocalisationViewModel : BaseColleague, INotifyPropertyChanged
+    public class LocalisationViewModel : BaseColleague, INotifyPropertyChanged, IColleague
     {
         private Dictionary<string, string> helpFileDictionary = new Dictionary<string, string>();
         private DeviceController controller;
@@ -3543,6 +3542,13 @@ namespace Selmedex.ViewModels
         private string ConvertCultureString(CultureInfo culture)
         {
             return culture.NativeName + "\t[" + culture.ToString() + "]";
+        }
+
+        /// <summary>
+        /// This view model only sends through the mediator; nothing is sent to it.
+        /// </summary>
+        public void Receive(object msg)
+        {
         }
     }
 }

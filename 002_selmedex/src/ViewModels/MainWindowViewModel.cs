@@ -5,7 +5,7 @@ using Selmedex.DataModels;
 using Selmedex.Commands;
 using System.Collections.ObjectModel;
 using Selmedex.ViewModels.Mediator;
-using AccessibleDevice;
+using static Selmedex.AccessibleDevice;
 
 namespace Selmedex.ViewModels
 {
@@ -16,6 +16,11 @@ namespace Selmedex.ViewModels
 	/// </summary>
 	public class MainWindowViewModel : BaseColleague, INotifyPropertyChanged, IColleague
 	{
+		/// <summary>
+		/// The tab indices, in SelectTab's order; other colleagues send them to switch tabs.
+		/// </summary>
+		public enum eTab { TAB_MANAGE_DEVICE, TAB_RETRIEVE_LOGS, TAB_DATA, TAB_REPORTS, TAB_CONFIGURATION, TAB_CALMASTER }
+
 		private DeviceController dataModel;
 		private DataTabViewModel datatabViewModel;
 

@@ -20,7 +20,7 @@ namespace Selmedex.ViewModels
     /// Backs the reports tab: holds the locator and report inputs, receives log selections and
     /// culture changes from the mediator, and builds incident, analysis, summary and map reports.
     /// </summary>
-    public class ReportsTabViewModel : BaseColleague, INotifyPropertyChanged
+    public class ReportsTabViewModel : BaseColleague, INotifyPropertyChanged, IColleague
     {
         DeviceController dataModel;
 

@@ -12,7 +12,6 @@ using System.Windows;
 
 using selmedex.StringTables;
 
-using CalbeRel.Locators.Packet;
 using CalbeRel.Locators.I2;
 using CalbeRel.Locators;
 
@@ -23,7 +22,7 @@ namespace Selmedex.ViewModels
     /// visibility values into bindable properties. It sends download and import requests to the
     /// model according to the connection type and the selected download option.
     /// </summary>
-    public class RetrieveLogsViewModel : BaseColleague, INotifyPropertyChanged, IRetrieveLogsViewModel
+    public class RetrieveLogsViewModel : BaseColleague, INotifyPropertyChanged, IRetrieveLogsViewModel, IColleague
     {
         private DeviceController dataModel;
 

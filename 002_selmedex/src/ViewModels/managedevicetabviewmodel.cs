@@ -16,7 +16,7 @@ namespace Selmedex.ViewModels
     using System.Threading;
     using System.Windows;
     using System.Windows.Input;
-    using AccessibleDevice;
+    using static Selmedex.AccessibleDevice;
 
     /// <summary>
     /// A ViewModel for the Manage Device tab

@@ -1,5 +1,4 @@
 using CalbeRel.Locators.I2;
-using CalbeRel.Locators.I2.DataModels.Interfaces;
 using Selmedex.Enumerations;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-using CalbeRel.Locators.I2.DataModels.Interfaces;
 using Selmedex.DataModels;
 using Selmedex.Enumerations;
 using System;

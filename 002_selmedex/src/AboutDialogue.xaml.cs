@@ -1,6 +1,5 @@
 using Selmedex.DataModels;
 using System.Windows;
-using CalbeRel.Locators.I2.SerialCommands;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using selmedex.StringTables;
