@@ -4,7 +4,7 @@ using System.Reflection;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using selmedex.StringTables;
 
-namespace Tests.Selmedex
+namespace Tests.SelmedexShell
 {
     [TestClass]
     public class UiStringsTests
