@@ -18,6 +18,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Task = System.Threading.Tasks.Task;
+using Locator = CalbeRel.Locators.Locator;
 
 namespace Selmedex.DataModels {
     /// <summary>

@@ -18,6 +18,8 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Setting = CalbeRel.Transmitters.Setting;
+using UnixTime = CalbeRel.Locators.I2.Csv.UnixTime;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;

@@ -17,6 +17,7 @@ namespace Selmedex.ViewModels
     using System.Windows;
     using System.Windows.Input;
     using static Selmedex.AccessibleDevice;
+    using Setting = CalbeRel.Transmitters.Setting;
 
     /// <summary>
     /// A ViewModel for the Manage Device tab
