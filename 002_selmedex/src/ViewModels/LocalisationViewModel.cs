@@ -3209,10 +3209,9 @@ namespace Selmedex.ViewModels
 
         public void DisplaySupportedLanguages()
         {
-            // The list is filled on a thread-pool thread, so the caller returns before
-            // supportedCultures is complete. Any thread culture set along this path through
-            // SelectedCulture applies to that pool thread.
-            Task.Run(() =>
+            // The list is filled on the UI thread after the caller returns: it is bound, and
+            // SelectedCulture builds the help menu's MenuItems and sets the UI thread's culture.
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 this.supportedCultures.Clear();
 
@@ -3263,7 +3262,7 @@ namespace Selmedex.ViewModels
                         ErrorLogger.Log("DisplaySupportedLanguages", ErrorLogger.LogType.Exception, e.Message);
                     }
                 }
-            });
+            }));
         }
 
         /// <summary>
