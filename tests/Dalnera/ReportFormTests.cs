@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using dalnera;
 using dalnera.IncidentReport;
@@ -14,6 +15,14 @@ namespace Tests.Dalnera
     [TestClass]
     public class ReportFormTests
     {
+        [TestCleanup]
+        public void LeaveNoFormsContext()
+        {
+            // A shown form installs the WinForms synchronization context on the test thread; a later
+            // test that waits there for async work would never see it continue.
+            SynchronizationContext.SetSynchronizationContext(null);
+        }
+
         [DataTestMethod]
         [DataRow("iseries_locator_analysis_report")]
         [DataRow("i2_locator_analysis_report")]
