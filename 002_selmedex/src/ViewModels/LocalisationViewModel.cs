@@ -13,7 +13,6 @@ namespace Selmedex.ViewModels
     using Selmedex.Commands;
     using Selmedex.DataModels;
     using Selmedex.ViewModels.Mediator;
-    using selmedex.Analysis_Programs;
     using selmedex.Properties;
     using selmedex.StringTables;
     using WPFLocalizeExtension.Engine;
@@ -23,7 +22,7 @@ namespace Selmedex.ViewModels
     /// language and the CSV culture and builds the help menu. Culture changes are passed to other
     /// colleagues through the mediator.
     /// </summary>
-    public class LocalisationViewModel : BaseColleague, INotifyPropertyChanged
+    public class LocalisationViewModel : BaseColleague, INotifyPropertyChanged, IColleague
     {
         private Dictionary<string, string> helpFileDictionary = new Dictionary<string, string>();
         private DeviceController controller;
@@ -3210,10 +3209,9 @@ namespace Selmedex.ViewModels
 
         public void DisplaySupportedLanguages()
         {
-            // The list is filled on a thread-pool thread, so the caller returns before
-            // supportedCultures is complete. Any thread culture set along this path through
-            // SelectedCulture applies to that pool thread.
-            Task.Run(() =>
+            // The list is filled on the UI thread after the caller returns: it is bound, and
+            // SelectedCulture builds the help menu's MenuItems and sets the UI thread's culture.
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 this.supportedCultures.Clear();
 
@@ -3264,7 +3262,7 @@ namespace Selmedex.ViewModels
                         ErrorLogger.Log("DisplaySupportedLanguages", ErrorLogger.LogType.Exception, e.Message);
                     }
                 }
-            });
+            }));
         }
 
         /// <summary>
@@ -3543,6 +3541,13 @@ namespace Selmedex.ViewModels
         private string ConvertCultureString(CultureInfo culture)
         {
             return culture.NativeName + "\t[" + culture.ToString() + "]";
+        }
+
+        /// <summary>
+        /// This view model only sends through the mediator; nothing is sent to it.
+        /// </summary>
+        public void Receive(object msg)
+        {
         }
     }
 }

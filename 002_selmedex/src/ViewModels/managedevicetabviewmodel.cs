@@ -16,7 +16,8 @@ namespace Selmedex.ViewModels
     using System.Threading;
     using System.Windows;
     using System.Windows.Input;
-    using AccessibleDevice;
+    using static Selmedex.AccessibleDevice;
+    using Setting = CalbeRel.Transmitters.Setting;
 
     /// <summary>
     /// A ViewModel for the Manage Device tab
