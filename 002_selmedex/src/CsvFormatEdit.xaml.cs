@@ -21,6 +21,7 @@ namespace Selmedex
         public CsvFormatEdit(CombinedViewModel viewModel)
         {
             this.viewModel = viewModel;
+            this.DataContext = viewModel.CsvFormatEditVM;
             InitializeComponent();
         }
 

@@ -16,6 +16,7 @@ namespace Selmedex.BluetoothFormatEditor
         public CustomBluetoothMessageEditor(CombinedViewModel viewModel)
         {
             this.viewModel = viewModel;
+            this.DataContext = this.viewModel.CustomBluetoothFormatEditorVM;
 
             InitializeComponent();
 

@@ -13,11 +13,12 @@ namespace Selmedex.DataModels
         public DatabaseDataModel(DeviceController model)
         {
             dataModel = model;
-            // Subscribes to both device models so a finished download from either one triggers a
-            // reload; the handlers are never removed, so this object lives as long as those models
-            // do.
+            // Subscribes to both device models and to the controller (whose DownloadComplete ends a
+            // folder import) so a finished download or import triggers a reload; the handlers are
+            // never removed, so this object lives as long as those models do.
             dataModel.I2DataModel.PropertyChanged += new PropertyChangedEventHandler(PropertyChangedHandler);
             dataModel.ISeriesDataModel.PropertyChanged += new PropertyChangedEventHandler(PropertyChangedHandler);
+            dataModel.PropertyChanged += new PropertyChangedEventHandler(PropertyChangedHandler);
             GetLocatorSerialNumbersFromDataBase();
         }
 

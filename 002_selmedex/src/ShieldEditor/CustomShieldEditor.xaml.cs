@@ -13,6 +13,7 @@ namespace Selmedex.ShieldEditor
         public CustomShieldEditor(CombinedViewModel viewModel)
         {
             this.viewModel = viewModel;
+            this.DataContext = this.viewModel.CustomShieldEditorVM;
             this.InitializeComponent();
             // The separator box is filled from CustomBluetoothFormatEditorVM, while saving writes
             // to CustomShieldEditorVM.

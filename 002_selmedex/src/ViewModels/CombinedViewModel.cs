@@ -44,6 +44,23 @@ namespace Selmedex.ViewModels
             CustomShieldEditorVM = new CustomShieldEditorViewModel(this);
         }
 
+        /// <summary>
+        /// Gives the CSV, shield and Bluetooth format stores each an existing folder of their own
+        /// under dataFolder. Call it before the hub is built: the editors list their formats then.
+        /// </summary>
+        public static void SetFormatFolders(string dataFolder)
+        {
+            string csvFolder = System.IO.Path.Combine(dataFolder, "CsvFormats");
+            string shieldFolder = System.IO.Path.Combine(dataFolder, "ShieldFormats");
+            string bluetoothFolder = System.IO.Path.Combine(dataFolder, "BluetoothFormats");
+            System.IO.Directory.CreateDirectory(csvFolder);
+            System.IO.Directory.CreateDirectory(shieldFolder);
+            System.IO.Directory.CreateDirectory(bluetoothFolder);
+            CsvExporting.CustomCsv.SetFormatPath(csvFolder);
+            ShieldEditor.CustomShield.SetFormatPath(shieldFolder);
+            BluetoothFormatEditor.CustomBluetooth.SetFormatPath(bluetoothFolder);
+        }
+
         #region Vm Property
         public CalMasterTabViewModel CalMasterVM { get; private set; }
         public ManageDeviceTabViewModel ManageDeviceVM { get; private set; }

@@ -3358,6 +3358,7 @@ namespace Selmedex.ViewModels
         {
             // note---the OnPropertyChanged is how the screen is updated
             this.ConnectedLocator = UiStrings.ConnectedLocator;
+            this.ConnectLocator = UiStrings.ConnectLocator;
             this.BatteryLevel = UiStrings.BatteryLevel;
             this.CalDue = UiStrings.CalDue;
             this.DateTime = UiStrings.DateTime;

@@ -54,6 +54,10 @@ namespace Selmedex.ViewModels
 
         private ManageDeviceTabUpdateAlertSettingsCommand updateAlertSettingsButtonCommand;
 
+        private ManageDeviceTabUpdateAlertsCommand updateAlertsButtonCommand;
+
+        private ManageDeviceTabResetLogoCommand resetLogoButtonCommand;
+
         private string latestFaultCode = string.Empty;
 
         private bool calSafe = false;
@@ -1018,6 +1022,38 @@ namespace Selmedex.ViewModels
                 }
 
                 return this.updateAlertSettingsButtonCommand;
+            }
+        }
+
+        /// <summary>
+        /// Gets the command for the Update Alerts (Cal Safe) button
+        /// </summary>
+        public ManageDeviceTabUpdateAlertsCommand UpdateAlertsButtonCommand
+        {
+            get
+            {
+                if (this.updateAlertsButtonCommand == null)
+                {
+                    this.updateAlertsButtonCommand = new ManageDeviceTabUpdateAlertsCommand(this);
+                }
+
+                return this.updateAlertsButtonCommand;
+            }
+        }
+
+        /// <summary>
+        /// Gets the command for the Reset Logo button
+        /// </summary>
+        public ManageDeviceTabResetLogoCommand ResetLogoButtonCommand
+        {
+            get
+            {
+                if (this.resetLogoButtonCommand == null)
+                {
+                    this.resetLogoButtonCommand = new ManageDeviceTabResetLogoCommand(this);
+                }
+
+                return this.resetLogoButtonCommand;
             }
         }
 
