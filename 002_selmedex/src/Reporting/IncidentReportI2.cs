@@ -183,9 +183,8 @@ namespace Selmedex.Reporting
                 "Tx 131kHz", "Tx 33kHz", "Tx 8kHz", "Tx 640Hz", "Tx 512Hz", "Sonde Sum", "Sonde 33kHz",
                 "Sonde 8kHz", "Sonde 640Hz", "Sonde 512Hz"
             };
-            string[] criteriaNames = {"Power", "Radio", "Auto", "Transmitter"};
-            // Only criteriaNames[1..3] are written, because the loop skips index 0. That is why
-            // the criteria array positions line up with Radio, Auto and Transmitter at 1 to 3.
+            string[] criteriaNames = {"None", "Power", "Radio", "Auto", "Transmitter"};
+            // The loop skips index 0, so criteriaNames[1..4] line up with the criteria arrays.
             GenerateCriteriaTable( ds, criteriaNames, criteriaGood, criteriaAverage );
             // Unlike the incident-period counts, these counts cover the whole incident day.
             GenerateCriteriaTableModeCounts( masterActivityLog );
@@ -727,11 +726,12 @@ namespace Selmedex.Reporting
         {
             DateTime startTime = IncidentTime - new TimeSpan( 0, IncidentMinutes, 0 );
             DateTime endTime = IncidentTime + new TimeSpan( 0, IncidentMinutes, 0 );
+            var csvManager = new CsvManager();
             foreach ( DataRow row in data.Rows )
             {
                 var dataRowTime = (DateTime)row[ "LogDate" ];
-                // LogDate is compared here as stored, with no timezone offset applied, unlike the
-                // timeline filter.
+                // LogDate is stored in UTC, so the zone offset is applied as in the timeline filter.
+                dataRowTime = dataRowTime.AddSeconds( csvManager.UTCTimeZoneOffsetsInSeconds[ int.Parse( row[ "UTCTimeZone" ].ToString() ) ] );
                 if ( dataRowTime >= startTime && dataRowTime <= endTime )
                 {
                     int mode = int.Parse( row[ "DetectionMode" ].ToString( ) );
