@@ -47,6 +47,8 @@ namespace Selmedex
         /// </summary>
         public void ConnectPropertyHandler(INotifyPropertyChanged propertySupplier)
         {
+            // Removed first, so connecting once per device connection attaches it only once.
+            propertySupplier.PropertyChanged -= PropertyChangedHandler;
             propertySupplier.PropertyChanged += PropertyChangedHandler;
         }
 

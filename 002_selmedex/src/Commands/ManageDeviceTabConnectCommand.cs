@@ -7,7 +7,7 @@ using Selmedex.ViewModels.Interfaces;
 namespace Selmedex.Commands
 {
 	/// <summary>
-	/// Connect command; Execute does nothing when invoked.
+	/// Connect command: refreshes the device list while nothing is connected, else disconnects.
 	/// </summary>
 	public class ManageDeviceTabConnectCommand : RelayCommand<IManageDeviceTabViewModel>
 	{
@@ -17,6 +17,7 @@ namespace Selmedex.Commands
 		}
 		public override void Execute(object parameter)
 		{
+			Model.Connect();
 		}
 	}
 }

@@ -35,6 +35,8 @@ namespace Selmedex.DataModels {
         private ConnectionType connectionType = ConnectionType.None;
         private AccessibleDevice selectedDevice;
         private DispatcherTimer timerConnect;
+        private DispatcherTimer timerISeries;
+        private SimulationSettings simulationSettings = new SimulationSettings();
         private bool downloadInProgress = false;
         private bool downloadComplete = false;
         private bool importInProgress = false;
@@ -87,6 +89,23 @@ namespace Selmedex.DataModels {
             // The timeout comes from user settings in whole seconds. If the value is 0, the
             // interval is zero.
             timerConnect.Interval = new TimeSpan(0, 0, selmedex.Properties.Settings.Default.ConnectionTimeoutSeconds);
+
+            // The I-series locator talks through the Bluetooth manager and is driven from the UI
+            // thread: each tick reads what the channel holds and lets clock() handle one message.
+            ISeriesDataModel.CurrentLocator.setCommsChannel(BluetoothManager);
+            ISeriesDataModel.CurrentLocator.addReceivedIdentityEventHandler(ISeriesDataModel.LocatorGotIdentity);
+            ISeriesDataModel.CurrentLocator.addReceivedFileListEventHandler(ISeriesDataModel.LocatorGotFileList);
+            ISeriesDataModel.CurrentLocator.addReceivedFileEventHandler(ISeriesDataModel.LocatorGotFile);
+            ISeriesDataModel.CurrentLocator.addCommsStatusEventHandler(ISeriesDataModel.LocatorCommsStatus);
+            ISeriesDataModel.CurrentLocator.setFileDestination(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\SelmeDexShield\LogFiles\");
+            timerISeries = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(1) };
+            timerISeries.Tick += (sender, e) => {
+                ISeriesDataModel.CurrentLocator.getReceiveDataFromChannel();
+                ISeriesDataModel.CurrentLocator.clock();
+            };
+
+            // With simulation switched on in <exe>_Settings.xml, the I2 simulator answers on its port.
+            SimulationSettings.Load(ref simulationSettings);
 
             //make a place to store db import queue files
             string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
@@ -349,13 +368,16 @@ namespace Selmedex.DataModels {
                             ISeriesDataModel.ResponseChecker = null;
                         }
 
+                        // Exit must reach the locator while the link is still up.
+                        ((Locator)ISeriesDataModel.CurrentLocator).disconnect();
+
                         //Remove the paired device from the device's list of Bluetooth devices.
                         if (selmedex.Properties.Settings.Default.UnpairBluetoothLocators) {
                             BluetoothManager.UnpairLocatorByName(SelectedDevice.BtName);
                         }
 
                         BluetoothManager.DisconnectFromLocator();
-                        ((Locator)ISeriesDataModel.CurrentLocator).disconnect();
+                        timerISeries.Stop();
                         ISeriesDataModel.ContactName = string.Empty;
                         ISeriesDataModel.UserName = string.Empty;
                         ISeriesDataModel.ContactTelephone = string.Empty;
@@ -373,11 +395,64 @@ namespace Selmedex.DataModels {
         }
 
         /// <summary>
+        /// Connects to a device of the device list: an I2 (DD) or a T2 (DA) on its serial port, an
+        /// I-series (IS) over Bluetooth by its name. The device becomes SelectedDevice; its model,
+        /// serial number and version follow from the device's answer. A failed connect is undone.
+        /// </summary>
+        public bool ConnectDevice(AccessibleDevice device) {
+            bool connected = false;
+            SelectedDevice = device;
+
+            switch (device.DevType) {
+                case AccessibleDevice.DeviceType.DD:
+                    bool simulation = simulationSettings.EnableSimulation && device.SerialPort == simulationSettings.SimulationSerialPort;
+                    ConnectionType = ConnectionType.DD;
+                    // The simulated port is in no registry, so only a real port is watched for removal.
+                    if (!simulation) {
+                        I2DataModel.SetupConnectionChecker();
+                    }
+
+                    I2DataModel.SetupResponseChecker();
+                    connected = I2DataModel.ConnectToLocator(device.SerialPort + ",115200,n,8,1", simulation);
+                    break;
+
+                case AccessibleDevice.DeviceType.DA:
+                    ConnectionType = ConnectionType.DA;
+                    T2DataModel.SetupConnectionChecker();
+                    T2DataModel.SetupResponseChecker();
+                    connected = T2DataModel.ConnectToTransmitter(device.SerialPort + ",38400,n,8,1", false);
+                    break;
+
+                case AccessibleDevice.DeviceType.IS:
+                    // The connection timer gives up if no identity arrives in time.
+                    ISeriesConnectionFailed = false;
+                    LocatorConnectionOperation = LocatorConnectionOp.Start;
+                    MonitorLocatorConnect();
+                    timerISeries.Start();
+                    connected = BluetoothManager.ConnectToLocatorByName(device.BtName);
+                    if (connected) {
+                        ISeriesDataModel.SetupResponseChecker();
+                    }
+                    break;
+            }
+
+            if (!connected) {
+                DisconnectDevice();
+                MessageBox.Show(selmedex.StringTables.UiStrings.ConnectFail);
+            }
+
+            return connected;
+        }
+
+        /// <summary>
         /// Finds USB devices that are plugged into the computer, and updates the supplied list with the devices found.
         /// </summary>
         public void FindUsbDevices(ref List<AccessibleDevice> devices) {
             List<string> ddNames = new List<string> { "DD Locator", "iCat Virtual" };
             List<string> i2Ports = comPortFinder.GetPortsFromRegistry(ddNames);
+            if (simulationSettings.EnableSimulation) {
+                i2Ports.Add(simulationSettings.SimulationSerialPort);
+            }
             List<string> t2Ports = comPortFinder.GetPortsFromRegistry("Alrinor Transmitter");
 
             // Bluetooth entries stay in the list. Only USB entries are rebuilt from the ports
@@ -430,7 +505,7 @@ namespace Selmedex.DataModels {
             if (LocatorConnectionOperation == LocatorConnectionOp.Expired) {
                 if (ConnectionInProgress == true) {
                     ConnectionInProgress = false;
-                    SelectedDevice = null;
+                    DisconnectDevice();
                     ISeriesConnectionFailed = true;
                 }
             }
@@ -801,6 +876,7 @@ namespace Selmedex.DataModels {
 
         private void ConnectionTimerExpiredEventHandler(object sender, object e) {
             LocatorConnectionOperation = LocatorConnectionOp.Expired;
+            MonitorLocatorConnect();
         }
 
         private void PropertyChangedHandler(object sender, PropertyChangedEventArgs e) {
@@ -810,9 +886,9 @@ namespace Selmedex.DataModels {
                     break;
 
                 case "UpgradeStatus":
-                    // Only the exact string "Complete" clears the busy flag and resets the
-                    // progress bar.
-                    if (I2DataModel.UpgradeStatus == "Complete") {
+                    // Only the exact string "Complete" from the model that raised it clears the
+                    // busy flag and resets the progress bar.
+                    if ((sender is T2DataModel ? T2DataModel.UpgradeStatus : I2DataModel.UpgradeStatus) == "Complete") {
                         DownloadInProgress = false;
                         FirmwareDownloadProgress = 0;
                     }

@@ -47,6 +47,7 @@ namespace Selmedex.DataModels
         private string downloadMessage = string.Empty;
         private int fileTransferProgress = 0;
         private SimulationController controller = null;
+        private SimulatedSerialPort simulatedPort;
         private Selmedex.Enumerations.LogSessionsQueryResponse logSessionQueryResponse = Selmedex.Enumerations.LogSessionsQueryResponse.NONE;
         private int numberOfSessions = 0;
         private Selmedex.Enumerations.LogNextSessionQueryResponse logNextSessionQueryResponse = Selmedex.Enumerations.LogNextSessionQueryResponse.NONE;
@@ -562,6 +563,49 @@ namespace Selmedex.DataModels
                 LocatorSerial.ResetHandlers();
                 locatorSerial = null;
             }
+        }
+
+        /// <summary>
+        /// Joins a new port (e.g. "COM3,115200,n,8,1") to the locator, or with simulation the
+        /// simulated port whose controller answers as a locator, then logs on and enquires. The
+        /// handlers of an earlier connection are replaced. The result is that of the port's Connect.
+        /// </summary>
+        public bool ConnectToLocator(string portSetup, bool simulation)
+        {
+            if (simulation)
+            {
+                // One simulated locator for the run: its controller answers while the program lives.
+                if (controller == null)
+                {
+                    simulatedPort = new SimulatedSerialPort();
+                    controller = new SimulationController(simulatedPort, new Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.SimulatedDataModel(),
+                        Selmedex.Simulations.I2.SimulatedSerialPort.UnixTime.Instance, new CheckSumCalculator());
+                }
+
+                simulatedPort.DataOutputEventHandler = null;
+                LocatorSerial = simulatedPort;
+            }
+            else
+            {
+                LocatorSerial = new CalbeRel.Locators.I2.SerialPortChannel();
+            }
+
+            Locator.SetHandlersToNull();
+            Locator.SetupHandlers(LocatorSerial.DataInputCallback, LocatorCommandResponseEvent, LocatorEvent, (name, constants) => { });
+            Locator.AddCalibrationVerificationResultsEventHandler(LocatorCalVerificationResultsEvent);
+            LocatorSerial.ConnectDataOutputHandler(Locator.dataInputCallback);
+            bool ok = LocatorSerial.Connect(portSetup);
+            Locator.StartThread();
+
+            if (ok)
+            {
+                LoginSuccessful = false;
+                EnquiryResponseReceived = false;
+                Locator.logIn(string.Empty, string.Empty);
+                Locator.enquiry();
+            }
+
+            return ok;
         }
 
         /// <summary>
@@ -1239,8 +1283,8 @@ namespace Selmedex.DataModels
 
         internal void SetupConnectionChecker()
         {
-            // Both checkers are shared singletons, and each setup adds another handler. Repeated
-            // setups without removal lead to repeated ConnectionEvent calls.
+            // Both checkers are shared singletons: SetDevice drops the connection checker's earlier
+            // handlers, and the response checker's handler is removed before it is added again.
             connectionChecker = USBConnectionChecker.Instance;
             connectionChecker.SetDevice(model.SelectedDevice);
             connectionChecker.ConnectionEvent += new EventHandler(ConnectionEvent);
@@ -1251,6 +1295,7 @@ namespace Selmedex.DataModels
         {
             responseChecker = DeviceResponseChecker.Instance;
             responseChecker.ConnectPropertyHandler(model);
+            responseChecker.ConnectionEvent -= ConnectionEvent;
             responseChecker.ConnectionEvent += new EventHandler(ConnectionEvent);
             responseChecker.CheckDeviceResponse();
         }

@@ -344,9 +344,10 @@ namespace Selmedex.DataModels
         internal void SetupResponseChecker()
         {
             // The checker is a shared instance, so the handler is attached to the same object
-            // every other user of it sees.
+            // every other user of it sees, once: it is removed before it is added again.
             responseChecker = DeviceResponseChecker.Instance;
             responseChecker.ConnectPropertyHandler(dataModel);
+            responseChecker.ConnectionEvent -= ConnectionEvent;
             responseChecker.ConnectionEvent += ConnectionEvent;
             // The property handler and the ConnectionEvent handler are attached before checking
             // starts, so the first lost response is not missed.

@@ -142,6 +142,12 @@ namespace Selmedex.DataModels
         /// </summary>
         public void DisconnectTransmitter()
         {
+            T2.ResetEventHandlers();
+            if (TransmitterSerial != null)
+            {
+                TransmitterSerial.DataOutputEventHandler = null;
+            }
+
             try
             {
                 if (TransmitterSerial.IsOpen)
@@ -151,12 +157,6 @@ namespace Selmedex.DataModels
             }
             catch
             { }
-
-            T2.ResetEventHandlers();
-            if (TransmitterSerial != null)
-            {
-                TransmitterSerial.DataOutputEventHandler = null;
-            }
         }
 
         /// <summary>
@@ -352,8 +352,7 @@ namespace Selmedex.DataModels
         }
 
         /// <summary>
-        /// Instance is shared. Each call adds ConnectionEvent again, so repeated setups without a
-        /// stop deliver duplicate events.
+        /// Instance is shared. SetDevice drops the handlers of earlier setups.
         /// </summary>
         internal void SetupConnectionChecker()
         {
@@ -364,13 +363,14 @@ namespace Selmedex.DataModels
         }
 
         /// <summary>
-        /// Same shared-instance rule as SetupConnectionChecker. The checker reads device properties
-        /// from dataModel.
+        /// Instance is shared, so the handler is removed before it is added again. The checker
+        /// reads device properties from dataModel.
         /// </summary>
         internal void SetupResponseChecker()
         {
             this.responseChecker = DeviceResponseChecker.Instance;
             this.responseChecker.ConnectPropertyHandler(dataModel);
+            this.responseChecker.ConnectionEvent -= this.ConnectionEvent;
             this.responseChecker.ConnectionEvent += this.ConnectionEvent;
             this.responseChecker.CheckDeviceResponse();
         }

@@ -575,17 +575,17 @@ namespace Selmedex.ViewModels
                     LogRange = dataModel.LogRange;
                     break;
 
-                // A zero from the model is ignored. This keeps the last non-zero file number
-                // rather than clearing the field.
+                // A zero from the model (no file on that date) is copied too, so the download
+                // refuses it rather than fetching an earlier search's range.
                 case "DateSearchStartFile":
-                    if (sender is DeviceController && dataModel.DateSearchStartFile != 0)
+                    if (sender is DeviceController)
                     {
                         DateSearchStartFile = dataModel.DateSearchStartFile;
                     }
                     break;
 
                 case "DateSearchEndFile":
-                    if (sender is DeviceController && dataModel.DateSearchEndFile != 0)
+                    if (sender is DeviceController)
                     {
                         DateSearchEndFile = dataModel.DateSearchEndFile;
                     }

@@ -105,6 +105,10 @@ namespace Selmedex.ViewModels
 
         private FirmwareVersionList firmwareVersions = new FirmwareVersionList();
 
+        private List<AccessibleDevice> devices = new List<AccessibleDevice>();
+
+        private AccessibleDevice selectedListDevice;
+
         #endregion
 
         #region Constructors
@@ -124,6 +128,7 @@ namespace Selmedex.ViewModels
             this.model.I2DataModel.I2ConfigurationDataModel.PropertyChanged += this.PropertyChangedHandler;
             this.model.I2DataModel.I2CalibrationDataModel.PropertyChanged += this.PropertyChangedHandler;
             this.model.I2DataModel.I2SystemDataModel.PropertyChanged += this.PropertyChangedHandler;
+            this.model.NotifyBluetoothDiscoveryComplete += this.BluetoothDiscoveryComplete;
             // This sets Hidden rather than Collapsed, so the section keeps its layout space until
             // a device is selected.
             this.InformationSectionVisibility = Visibility.Hidden;
@@ -169,6 +174,39 @@ namespace Selmedex.ViewModels
             {
                 this.connectionImage = value;
                 this.OnPropertyChanged("ConnectionImage");
+            }
+        }
+
+        /// <summary>
+        /// Gets the devices found on USB and by the Bluetooth discovery (a new list after each change)
+        /// </summary>
+        public List<AccessibleDevice> Devices
+        {
+            get
+            {
+                return new List<AccessibleDevice>(this.devices);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the device picked from the device list; picking one while nothing is
+        /// connected connects to it
+        /// </summary>
+        public AccessibleDevice SelectedListDevice
+        {
+            get
+            {
+                return this.selectedListDevice;
+            }
+
+            set
+            {
+                this.selectedListDevice = value;
+                this.OnPropertyChanged("SelectedListDevice");
+                if (value != null && this.model.SelectedDevice == null)
+                {
+                    this.model.ConnectDevice(value);
+                }
             }
         }
 
@@ -1053,6 +1091,24 @@ namespace Selmedex.ViewModels
         }
         
         /// <summary>
+        /// Refreshes the device list while nothing is connected, otherwise disconnects the device
+        /// </summary>
+        public void Connect()
+        {
+            if (this.model.SelectedDevice == null)
+            {
+                // USB entries come now, Bluetooth ones when the discovery completes.
+                this.model.FindUsbDevices(ref this.devices);
+                this.OnPropertyChanged("Devices");
+                this.model.SearchForLocators(ref this.devices);
+            }
+            else
+            {
+                this.model.DisconnectDevice();
+            }
+        }
+
+        /// <summary>
         /// Notifies the user interface that a property has changed
         /// </summary>
         /// <param name="propertyName">The name of the property on the View Model</param>
@@ -1093,12 +1149,12 @@ namespace Selmedex.ViewModels
         /// </summary>
         internal void UpdateFirmware()
         {
-            // This throws if called with no device selected. Only DD and IS devices start an
+            // This throws if called with no device selected. Only DD and DA devices start an
             // upgrade; for any other type both flags are cleared and nothing is sent.
             switch (this.model.SelectedDevice.DevType)
             {
                 case DeviceType.DD:
-                case DeviceType.IS:
+                case DeviceType.DA:
                     // The flags are set before UpgradeFirmware starts, so that progress events
                     // raised during the upgrade show the firmware bar.
                     this.firmwareUpdateRequested = true;
@@ -1463,6 +1519,25 @@ namespace Selmedex.ViewModels
         }
 
         /// <summary>
+        /// Lists each I-series locator the Bluetooth discovery found; USB entries stay
+        /// </summary>
+        /// <param name="sender">Object invoking the event handler</param>
+        /// <param name="e">Arguments included with the event</param>
+        private void BluetoothDiscoveryComplete(object sender, EventArgs e)
+        {
+            this.devices.RemoveAll(device => device.ConnType == ConnectionType.BT);
+            foreach (CalbeRel.LocatorCommunications.BluetoothLocatorIdentity locator in this.model.BluetoothManager.locatorList)
+            {
+                if (locator.name.ToUpper().StartsWith("ISERIES"))
+                {
+                    this.devices.Add(new AccessibleDevice { DevType = DeviceType.IS, ConnType = ConnectionType.BT, BtName = locator.name, Id = locator.name });
+                }
+            }
+
+            this.OnPropertyChanged("Devices");
+        }
+
+        /// <summary>
         /// Sets all disconnected properties to their default states
         /// </summary>
         private void ResetDeviceProperties()
@@ -1494,6 +1569,7 @@ namespace Selmedex.ViewModels
             this.User = string.Empty;
             this.ConnectionImage = "Icons/48px/SEARCH.png";
             this.LocatorConnectionToolTip = UiStrings.RefreshLocators;
+            this.SelectedListDevice = null;
 
             this.TimeZoneVisibility = Visibility.Collapsed;
 

@@ -33,6 +33,7 @@ namespace Selmedex.ViewModels.Interfaces
         string Url { get; set; }
         string User { get; set; }
 
+        void Connect();
         void OnPropertyChanged(string propertyName);
         void UpdateFile();
         void UpdateAlertSettings();
