@@ -808,7 +808,7 @@ namespace Selmedex.DataModels
 
                             if (nextSession.ContainsKey("ErrorNumber"))
                             {
-                                // Only codes 0, 7 and 20 change the state. Other codes leave NONE,
+                                // Only codes 0, 7 and 2 change the state. Other codes leave NONE,
                                 // which the download loop treats as a failed query. int.Parse
                                 // throws if ErrorNumber is not numeric.
                                 switch (int.Parse(nextSession["ErrorNumber"].ToString()))
@@ -821,7 +821,7 @@ namespace Selmedex.DataModels
                                         logNextSessionQueryResponse = Selmedex.Enumerations.LogNextSessionQueryResponse.NO_MORE_SESSIONS_AVAILABLE;
                                         break;
 
-                                    case 20: //No query already opened
+                                    case 2: //No query already opened
                                         logNextSessionQueryResponse = Selmedex.Enumerations.LogNextSessionQueryResponse.QUERY_NOT_OPENED;
                                         break;
                                 }
@@ -895,15 +895,15 @@ namespace Selmedex.DataModels
                                         break;
 
                                     case 2:
-                                        logOpenSessionQueryResponse = Selmedex.Enumerations.LogOpenSessionQueryResponse.DB_FAIL;
+                                        logOpenSessionQueryResponse = Selmedex.Enumerations.LogOpenSessionQueryResponse.DISALLOWED;
                                         break;
 
                                     case 12: //Session information missing the specified key
                                         logOpenSessionQueryResponse = Selmedex.Enumerations.LogOpenSessionQueryResponse.MISSING_INFO;
                                         break;
 
-                                    case 20: //Query not open
-                                        logOpenSessionQueryResponse = Selmedex.Enumerations.LogOpenSessionQueryResponse.DISALLOWED;
+                                    case 20: //Database failure
+                                        logOpenSessionQueryResponse = Selmedex.Enumerations.LogOpenSessionQueryResponse.DB_FAIL;
                                         break;
                                 }
                             }
@@ -1551,6 +1551,7 @@ namespace Selmedex.DataModels
 
                                 logOpenSessionQueryResponse = Selmedex.Enumerations.LogOpenSessionQueryResponse.NONE;
                                 i = 0;
+                                currentSessionID = sessionNames[sessionIndex];
                                 Locator.openQueryForSession(sessionNames[sessionIndex]);
                                 while (logOpenSessionQueryResponse == Selmedex.Enumerations.LogOpenSessionQueryResponse.NONE && i++ < 1000)
                                 {
