@@ -19,6 +19,8 @@ namespace Selmedex
         {
             InitializeComponent();
 
+            // Each format store gets its own folder before the editors read their lists.
+            CombinedViewModel.SetFormatFolders(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
             this.controller = new DeviceController(new ComPortFinder());
             this.viewModel = new CombinedViewModel(this.controller);
             this.DataContext = this.viewModel;
