@@ -603,9 +603,44 @@ namespace Selmedex.DataModels
                 EnquiryResponseReceived = false;
                 Locator.logIn(string.Empty, string.Empty);
                 Locator.enquiry();
+                Task.Run(() => ReadLocatorDetails());
             }
 
             return ok;
+        }
+
+        /// <summary>
+        /// Reads the inventory, configuration, latest fault code and calibration date of a newly
+        /// connected locator for the Manage Device panel, each reply awaited for up to 10 s.
+        /// </summary>
+        private void ReadLocatorDetails()
+        {
+            int i = 0;
+            GetInventoryResponseReceived = false;
+            GetInventory();
+            while (!GetInventoryResponseReceived && i++ < 1000)
+            {
+                Thread.Sleep(10);
+            }
+            if (GetInventoryResponseReceived)
+            {
+                DisplayInventory();
+            }
+
+            i = 0;
+            ConfigurationResponseReceived = false;
+            GetDDConfig();
+            while (!ConfigurationResponseReceived && i++ < 1000)
+            {
+                Thread.Sleep(10);
+            }
+            if (ConfigurationResponseReceived)
+            {
+                DisplayDDConfig();
+            }
+
+            GetLatestFaultCode();
+            GetDDCalibrationData();
         }
 
         /// <summary>
