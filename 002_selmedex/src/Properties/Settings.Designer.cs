@@ -81,5 +81,14 @@ namespace selmedex.Properties {
                 this["RptIncSerialNumber"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://localhost:44379/")]
+        public string CalMasterAddress {
+            get {
+                return ((string)(this["CalMasterAddress"]));
+            }
+        }
     }
 }
