@@ -1464,6 +1464,7 @@ namespace CalbeRel.Transmitters
             currentErasePlanIndex = 0;
             currentVerifyIndex = 0;
             currentConfigIndex = 0;
+            transferFinished = false;
             writeConfigFuses = writeConfig;
             // Set last, after the file and indexes, because the worker thread starts as soon as it
             // sees this flag.
@@ -1475,8 +1476,7 @@ namespace CalbeRel.Transmitters
         public void abort()
         {
             setNextState(CommsState.Idle);
-            // transferFinished is set by abort() only, and nothing shown clears it, so
-            // isFinished() stays true once any transfer has ended.
+            // transferFinished is set by abort() only and cleared when the next transfer starts.
             transferFinished = true;
         }
 

@@ -117,9 +117,13 @@ namespace CalbeRel.Transmitters
         public void StartThread()
         {
             // stopThread doubles as the "not running" flag, so a second call while running does
-            // nothing.
+            // nothing; a stopped worker is waited for before the new one starts.
             if (stopThread)
             {
+                if (workerThread != null)
+                {
+                    workerThread.Join();
+                }
                 stopThread = false;
                 workerThread = new Thread(threadFunction);
                 workerThread.IsBackground = true;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using CalbeRel.Transmitters;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -13,7 +14,7 @@ namespace Tests.Transmitters
     [TestClass]
     public class PicAn1310Tests
     {
-        // PicAn1310's worker never stops, so the upgrade tests share one (it goes back to Idle after each run).
+        // PicAn1310's worker never stops, so the tests share one (it goes back to Idle after each run).
         private static PicAn1310 shared;
         private An1310Bootloader device;
         private int framesSent;
@@ -140,9 +141,19 @@ namespace Tests.Transmitters
         }
 
         [TestMethod]
+        public void Crc16IsTheCcittCrcTheBootloaderChecks()
+        {
+            Crc16 crc = new Crc16();
+            foreach (byte b in Encoding.ASCII.GetBytes("123456789"))
+                crc.add(b);
+
+            Assert.AreEqual(0x31C3, crc.msb() << 8 | crc.lsb());
+        }
+
+        [TestMethod]
         public void DeviceIdReplyTimeoutFinishesTheTransfer()
         {
-            PicAn1310 bootLoader = new PicAn1310();
+            PicAn1310 bootLoader = shared;
             bootLoader.setReplyTimeout(300);
             // line noise on every read command, so the chip sees a bad CRC and stays silent
             Join(bootLoader, An1310Bootloader.Chip.PIC18F4480, data =>
@@ -158,6 +169,7 @@ namespace Tests.Transmitters
             Assert.IsTrue(WaitUntil(bootLoader.isFinished));
             CollectionAssert.Contains(Messages(Feedback.Type.Error), "Timeout waiting for etx in state_GetDeviceID");
             Assert.IsFalse(Messages(Feedback.Type.Control).Contains("UPGRADE_COMPLETE"));
+            bootLoader.setReplyTimeout(3000);
         }
     }
 }

@@ -166,7 +166,6 @@ namespace Tests.Transmitters
         public void WorkerStoppedAndStartedAgainAnswersAnEnquiry()
         {
             t2.StopThread();
-            Thread.Sleep(200);
             t2.StartThread();
 
             Request(t2.sendEnquiry);
