@@ -730,8 +730,3 @@ namespace Selmedex
         #endregion
     }
 }
-
-// CsvExport.cs imports this namespace; the database access it uses is DataInterface above.
-namespace I2DataInterface
-{
-}

@@ -300,7 +300,7 @@ namespace Selmedex.DataModels
             LocatorCommsMode = stat.mode;
 
             // DownloadComplete becomes true only when a download was running and the mode has then
-            // left DownloadingFiles.
+            // left RetrievingFiles.
             if (LocatorCommsMode == LocatorCommsMode.RetrievingFiles)
             {
                 DownloadInProgress = true;
