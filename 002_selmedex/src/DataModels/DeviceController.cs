@@ -18,6 +18,8 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Task = System.Threading.Tasks.Task;
+// The application settings are the ones SimulationSettings keeps in <exe>_Settings.xml.
+using AppSettings = Selmedex.SimulationSettings;
 using Locator = CalbeRel.Locators.Locator;
 
 namespace Selmedex.DataModels {
