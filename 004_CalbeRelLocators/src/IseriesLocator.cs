@@ -1825,8 +1825,8 @@ namespace CalbeRel.Locators
                 
                     }
                     
-                    // Return to the ready state
-                    setNextState(LocatorCommState.WaitingForReplyFileDetails);
+                    // Return to the ready state once the expected files are all in, else wait for the next file
+                    setNextState(filesCount >= filesExpected ? LocatorCommState.DownloadReady : LocatorCommState.WaitingForReplyFileDetails);
                     commEnding = LocatorExpectedEnding.CRorLF;
                     break;
 

@@ -209,6 +209,23 @@ namespace Tests.Locators
         }
 
         [TestMethod]
+        public void AFinishedDownloadLeavesDownloadModeReadyForTheNextDownloadAndADateSearch()
+        {
+            Connect();
+            EnterDownloadMode();
+            Assert.AreEqual(LocatorResult.Success, locator.getRangeOfFiles(2, 3));
+            Pump(() => files.Count == 2);
+
+            Pump(() => locator.status.mode == LocatorCommsMode.InDownloadMode);
+            Assert.AreEqual(LocatorResult.Success, locator.getRangeOfFiles(5, 5));
+            Pump(() => files.Count == 3);
+            StringAssert.EndsWith(files[2], "sn591556_f005_200309.CSV");
+            Pump(() => locator.status.mode == LocatorCommsMode.InDownloadMode);
+            FileList day = Search(new DateTime(2009, 3, 20));
+            Assert.AreEqual("5-5 0-0", string.Format("{0}-{1} {2}-{3}", day.newFileStart, day.newFileEnd, day.oldFileStart, day.oldFileEnd));
+        }
+
+        [TestMethod]
         public void AllDownloadWritesEveryFileAndProgressReaches100OnlyAtTheEnd()
         {
             Connect();

@@ -41,7 +41,7 @@ namespace Selmedex.DataModels
             GetLocatorSerialNumbersFromDataBase();
         }
 
-        private void GetLocatorSerialNumbersFromDataBase()
+        internal void GetLocatorSerialNumbersFromDataBase()
         {
             string[] locatorList = DataInterface.GetFleetLocatorList();
             // Always assigns a new list rather than mutating the old one, so the setter raises

@@ -581,7 +581,9 @@ namespace Selmedex.DataModels {
             switch (SelectedDevice.DevType) {
                 case AccessibleDevice.DeviceType.DD:
                     DownloadInProgress = true;
-                    I2DataModel.UpgradeLocatorFirmware();
+                    if (!I2DataModel.UpgradeLocatorFirmware()) {
+                        DownloadInProgress = false;
+                    }
                     break;
 
                 case AccessibleDevice.DeviceType.DA:
@@ -589,7 +591,9 @@ namespace Selmedex.DataModels {
                     // The T2 image is expected in a Firmware folder next to the executable.
                     // BaseDirectory ends with a separator, so plain concatenation is enough.
                     string filePath = AppDomain.CurrentDomain.BaseDirectory + "Firmware\\T2.hex";
-                    T2DataModel.DownloadFirmwareT2(SelectedDevice.SerialPort, filePath);
+                    if (!T2DataModel.DownloadFirmwareT2(SelectedDevice.SerialPort, filePath)) {
+                        DownloadInProgress = false;
+                    }
                     break;
 
                 default:
@@ -666,6 +670,9 @@ namespace Selmedex.DataModels {
                         } catch {
                         }
                     }
+
+                    // The serial list is reloaded on the UI thread, as a finished download reloads it.
+                    Application.Current.Dispatcher.Invoke(() => DatabaseDataModel.GetLocatorSerialNumbersFromDataBase());
                 }
             }
         }

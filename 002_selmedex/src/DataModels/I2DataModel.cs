@@ -440,7 +440,7 @@ namespace Selmedex.DataModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        public virtual void UpgradeLocatorFirmware()
+        public virtual bool UpgradeLocatorFirmware()
         {
             string firmwareDir = AppDomain.CurrentDomain.BaseDirectory + "Firmware";
             string firmwareBinPath = string.Empty;
@@ -478,9 +478,10 @@ namespace Selmedex.DataModels
 
                 if (System.Windows.MessageBox.Show(message, "Firmware Download", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    DownloadFirmwareI2(firmwareDir, fileNameList);
+                    return DownloadFirmwareI2(firmwareDir, fileNameList);
                 }
             }
+            return false;
         }
 
         public bool DownloadFirmwareI2(string filePath, List<string> fileNames)
@@ -1462,6 +1463,7 @@ namespace Selmedex.DataModels
                         }
 
                     case Selmedex.Enumerations.LogSessionsQueryResponse.NO_SESSIONS_AVAILABLE:
+                        NumberOfSessions = 0;
                         FinalizeLogQuery();
                         break;
 
@@ -1506,6 +1508,7 @@ namespace Selmedex.DataModels
                 // finalized before returning, so it is not left open on the locator.
                 if (AbortDownload)
                 {
+                    AbortDownload = false;
                     FinalizeLogQuery();
                     DownloadComplete = true;
                     return;
@@ -1736,9 +1739,8 @@ namespace Selmedex.DataModels
                                 }
                             }
 
-                            // AbortDownload is cleared here so the next download starts normally.
-                            // It is cleared only on this path, so an abort that stops at the
-                            // earlier check stays set.
+                            // AbortDownload is cleared here, as at the earlier check, so the next
+                            // download starts normally.
                             if (AbortDownload)
                             {
                                 AbortDownload = false;
@@ -1765,6 +1767,7 @@ namespace Selmedex.DataModels
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     DownloadComplete = true;
+                    DownloadInProgress = false;
                 });
             });
         }
