@@ -3,7 +3,8 @@
 // from its own user store:
 //   POST /Account/RegisterExternally  registers the user: 200; 400 when a field the registration model
 //        requires is missing, the password is not 6 to 100 characters, or the user name or e-mail is taken;
-//   POST /Account/Validate            200 for a registered user name with its password, else 401;
+//   POST /Account/Validate            200 for a registered user name or e-mail address (both callers send it as
+//        UserName) with its password, else 401;
 //   POST /Account/ForgotDetailsExternal  200 for a registered e-mail (the reset link would go there), else 404;
 //   GET  /CalibrationCreditPurchases/GetPurchases?userName=  the user's credit balance as a bare JSON integer,
 //        404 for an unknown user.
@@ -137,7 +138,7 @@ namespace CalMasterStandIn
                     break;
 
                 case "/Account/Validate":
-                    response.StatusCode = users.Exists(u => u.UserName == userName && u.Password == password) ? 200 : 401;
+                    response.StatusCode = users.Exists(u => (u.UserName == userName || u.Email == userName) && u.Password == password) ? 200 : 401;
                     break;
 
                 case "/Account/ForgotDetailsExternal":

@@ -42,7 +42,7 @@ namespace Tests.CalMaster
         }
 
         [TestMethod]
-        public void RegisteredUserLogsInWithItsPasswordOnlyAndHasNoCredits()
+        public void RegisteredUserLogsInByNameOrEmailWithItsPasswordOnlyAndHasNoCredits()
         {
             Assert.AreEqual(HttpStatusCode.OK, Register("ann", "ann@example.com"));
             Assert.IsNull(Register("ann", "other@example.com"), "a taken user name");
@@ -53,6 +53,15 @@ namespace Tests.CalMaster
 
             validator = new DXShieldCalMasterUserValidator();
             Run(() => validator.RunAsync("ann", "wrong12"));
+            Assert.IsNull(validator.ResponseMessage);
+
+            // The login window signs in with the e-mail address
+            validator = new DXShieldCalMasterUserValidator();
+            Run(() => validator.RunAsync("ann@example.com", "secret1"));
+            Assert.AreEqual(HttpStatusCode.OK, validator.ResponseMessage.StatusCode);
+
+            validator = new DXShieldCalMasterUserValidator();
+            Run(() => validator.RunAsync("ann@example.com", "wrong12"));
             Assert.IsNull(validator.ResponseMessage);
 
             DXShieldCalMasterGetCreditBalance balance = new DXShieldCalMasterGetCreditBalance();
