@@ -49,8 +49,15 @@ namespace Tests.Csv
                     Depth = 1.25f, Unit = DefaultUnits.METRIC, DepthDetectionTypeMode = lineSonde, GPSStatus = GPSStatus.AVAILABLE });
             }
             string name = Path.Combine(folder, "dd.CSV");
+            WriteDDCsv(name, session, entries, Culture);
+            return Import(folder, name, "100200");
+        }
+
+        /// <summary>Writes a DD log with the locator's CSV writer, which takes its formats from the thread's culture.</summary>
+        public static void WriteDDCsv(string name, SessionID session, List<LogEntry> entries, CultureInfo culture)
+        {
             CultureInfo current = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = Culture;
+            Thread.CurrentThread.CurrentCulture = culture;
             try
             {
                 new CsvManager().CreateCsvFile(name, session, entries);
@@ -59,7 +66,6 @@ namespace Tests.Csv
             {
                 Thread.CurrentThread.CurrentCulture = current;
             }
-            return Import(folder, name, "100200");
         }
 
         static long Import(string folder, string file, string serialNumber)

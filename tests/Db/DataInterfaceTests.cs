@@ -109,16 +109,7 @@ namespace Tests.Db
         private string WriteDDCsv()
         {
             string name = Path.Combine(folder, "dd.CSV");
-            CultureInfo current = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = Culture;
-            try
-            {
-                new CsvManager().CreateCsvFile(name, Session("100200", 14), Entries());
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = current;
-            }
+            Tests.Csv.ImportedActivities.WriteDDCsv(name, Session("100200", 14), Entries(), Culture);
             return name;
         }
 

@@ -230,16 +230,7 @@ namespace Tests.LocatorsI2
             culture.DateTimeFormat.LongTimePattern = "HH:mm:ss";
             culture.TextInfo.ListSeparator = ",";
             string file = Path.GetTempFileName();
-            CultureInfo before = Thread.CurrentThread.CurrentCulture;
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-                new CsvManager().CreateCsvFile(file, simulated.SessionID, simulated.LogEntries);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = before;
-            }
+            Tests.Csv.ImportedActivities.WriteDDCsv(file, simulated.SessionID, simulated.LogEntries, culture);
 
             Assert.IsFalse(File.ReadAllText(file).Contains('\0'));
             SessionID session = new SessionID();

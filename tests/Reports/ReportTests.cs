@@ -142,16 +142,7 @@ namespace Tests.Reports
                 });
             }
             string name = Path.Combine(folder, "dd" + serial + "_" + index + ".CSV");
-            CultureInfo current = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = Culture;
-            try
-            {
-                new CsvManager().CreateCsvFile(name, session, entries);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = current;
-            }
+            Tests.Csv.ImportedActivities.WriteDDCsv(name, session, entries, Culture);
             return name;
         }
 
