@@ -26,7 +26,7 @@ namespace Tests.Transmitters
             shared = new PicAn1310();
         }
 
-        private static bool WaitUntil(Func<bool> condition, int milliseconds = 20000)
+        internal static bool WaitUntil(Func<bool> condition, int milliseconds = 20000)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition())

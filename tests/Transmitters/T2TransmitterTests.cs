@@ -35,16 +35,9 @@ namespace Tests.Transmitters
             t2.StopThread();
         }
 
-        private static bool WaitUntil(Func<bool> condition, int milliseconds = 10000)
+        private static bool WaitUntil(Func<bool> condition)
         {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.ElapsedMilliseconds > milliseconds)
-                    return false;
-                Thread.Sleep(5);
-            }
-            return true;
+            return PicAn1310Tests.WaitUntil(condition, 10000);
         }
 
         /// <summary>
