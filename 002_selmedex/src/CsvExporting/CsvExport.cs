@@ -63,7 +63,8 @@ namespace Selmedex.CsvExporting
         {
           // This StreamWriter constructor overwrites an existing file and writes UTF-8 without a
           // byte order mark.
-          StreamWriter sw = new StreamWriter(fileName);
+          using (StreamWriter sw = new StreamWriter(fileName))
+          {
           // The list separator depends on the culture, for example "," for en-US and ";" for
           // de-DE. The "sep=" line below declares it so the spreadsheet splits columns the same
           // way.
@@ -90,6 +91,7 @@ namespace Selmedex.CsvExporting
           // Close the file
           sw.Flush();
           sw.Close();
+          }
 
         }
 
@@ -364,7 +366,8 @@ namespace Selmedex.CsvExporting
       /// </summary>
         private static void WriteIseriesCustomCsvFile(string fileName, long activityId, CustomCsvFormat format, CultureInfo culture)
         {
-          StreamWriter sw = new StreamWriter(fileName);
+          using (StreamWriter sw = new StreamWriter(fileName))
+          {
 
           // Declares the delimiter to the spreadsheet, as in the DD writer.
           sw.WriteLine("sep=" + culture.TextInfo.ListSeparator);
@@ -386,6 +389,7 @@ namespace Selmedex.CsvExporting
           // Close the file
           sw.Flush();
           sw.Close();
+          }
         }
 
         /// <summary>
