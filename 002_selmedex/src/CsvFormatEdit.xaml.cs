@@ -18,6 +18,11 @@ namespace Selmedex
         /// </summary>
         private CombinedViewModel viewModel;
 
+        /// <summary>
+        /// Set while the list selection is being put back after Cancel.
+        /// </summary>
+        private bool revertingSelection;
+
         public CsvFormatEdit(CombinedViewModel viewModel)
         {
             this.viewModel = viewModel;
@@ -162,7 +167,7 @@ namespace Selmedex
                 // Setting SelectedValue back on Cancel raises this handler again with the new and
                 // old items swapped; this check returns early so that re-entry does not prompt a
                 // second time.
-                if ((e.RemovedItems.Count > 0) && (e.RemovedItems[0] == this.lbCustomFormatList.SelectedValue))
+                if (this.revertingSelection)
                 {
                     return;
                 }
@@ -172,7 +177,9 @@ namespace Selmedex
                                                        UiStrings.Save, System.Windows.MessageBoxButton.YesNoCancel, System.Windows.MessageBoxImage.Question);
                     if (dialogResult == MessageBoxResult.Cancel)
                     {
+                        this.revertingSelection = true;
                         this.lbCustomFormatList.SelectedValue = e.RemovedItems[0];
+                        this.revertingSelection = false;
                         return;
                     }
                     // No throws the edits away: clearing the flag lets the next format load over
