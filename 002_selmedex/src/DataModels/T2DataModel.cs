@@ -231,7 +231,7 @@ namespace Selmedex.DataModels
         /// </summary>
         public void SelfTestT2()
         {
-            if (TransmitterSerial.IsOpen == false)
+            if (TransmitterSerial == null || TransmitterSerial.IsOpen == false)
             {
                 System.Windows.MessageBox.Show("Transmitter port not open.  Select a product and connect in the Product pane on the left.");
                 return;
