@@ -37,7 +37,8 @@ namespace Selmedex
         {
             var element = sender as FrameworkElement;
             var command = GetMouseDownCommand(element);
-            command.Execute(e);
+            if (command != null)
+                command.Execute(e);
         }
     }
 }
