@@ -83,8 +83,10 @@ namespace Selmedex
             CreateLocatorInformation(ds, numLogs, numActivities, averageScanTime, firstRow, timeDiff, numEST);
 
             // Must run before the pie and statistics methods, which read modeCounts and
-            // transmitterCounts. The counts are only reset in the constructor, so a second
-            // CreateReport on the same instance adds to the earlier totals.
+            // transmitterCounts. The counts start at zero, so a second CreateReport on the same
+            // instance does not add to the earlier totals.
+            ResetModeCounts();
+            ResetTransmitterCounts();
             AnalyseLocatorModes(logsTable);			
 
 			// Display the usage in Different modes

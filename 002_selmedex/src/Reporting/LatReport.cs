@@ -81,8 +81,9 @@ namespace Selmedex.Reporting
             SetupStringList(theDataSet, firstRow, numLogs, numActivities, averageScanTime, numEST);
             SetupDocumentInformation(theDataSet, firstRow);
             SetupLocatorInformation(theDataSet, numLogs, numActivities, averageScanTime, numEST);
-            // AnalyseLocatorModes only increments, so the mode counts must start at zero.
+            // AnalyseLocatorModes only increments, so the mode and transmitter counts must start at zero.
             ResetModeCounts();
+            ResetTransmitterCounts();
 
             AnalyseLocatorModes(theLocatorLogsDataTable);
 

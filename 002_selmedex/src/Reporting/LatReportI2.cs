@@ -108,9 +108,10 @@ namespace Selmedex.Reporting
             SetupDoumentInformation(ds, firstRow);
             SetupLocatorInformation(ds, numLogEntries, numActivityIds, averageScanTime, healthCheckCount);
 
-            // Clears counts left from an earlier call on the same instance. The transmitter and
-            // criteria counts are only cleared in the constructor, so a second call adds to them.
+            // Clears counts left from an earlier call on the same instance.
             ResetModeCounts();
+            ResetCriteriaModeCounts();
+            ResetTransmitterCounts();
             GenerateModeCounts(dataTable);
 
             // Index matches the Mode column written for each row; index 0 is skipped by the chart
