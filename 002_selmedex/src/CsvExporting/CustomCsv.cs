@@ -64,12 +64,14 @@ namespace Selmedex.CsvExporting
                 // first line is <LOGICATEXP>
                 if (line == null)
                 {
+                    sr.Close();
                     return Result.EmptyFile;
                 }
 
                 // The check ignores letter case and surrounding whitespace.
                 if (line.Trim().ToUpper() != "<LOGICATEXP>")
                 {
+                    sr.Close();
                     return Result.IncorrectHeader;
                 }
 

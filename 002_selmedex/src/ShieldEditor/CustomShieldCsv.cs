@@ -29,10 +29,11 @@ namespace Selmedex.ShieldEditor
         /// </summary>
         public static Result ReadCustomShieldFormat(string formatName, CustomShieldFormat format)
         {
+            StreamReader streamReader = null;
             try
             {
                 string filepath = Path.Combine(formatPath, formatName + ".lef");
-                StreamReader streamReader = new StreamReader(filepath);
+                streamReader = new StreamReader(filepath);
 
                 string nextLine = streamReader.ReadLine();
                 if (nextLine == null)
@@ -85,9 +86,16 @@ namespace Selmedex.ShieldEditor
             }
             catch
             {
-                // Any I/O or parse failure maps to Exception. The reader is closed only on the
-                // success path.
+                // Any I/O or parse failure maps to Exception. The reader is closed on every
+                // path.
                 return Result.Exception;
+            }
+            finally
+            {
+                if (streamReader != null)
+                {
+                    streamReader.Close();
+                }
             }
 
             return Result.Ok;
