@@ -22,6 +22,7 @@ namespace Selmedex
         private AccessibleDevice connectedDevice;
         private bool terminateConnectionChecking = false;
         private bool connectionCheckingRunning = false;
+        private volatile int checkingGeneration = 0;
 
         /// <summary>
         /// Singleton pattern, lazy instantiation
@@ -61,6 +62,8 @@ namespace Selmedex
             if (!connectionCheckingRunning)
             {
                 connectionCheckingRunning = true;
+                terminateConnectionChecking = false;
+                int generation = ++checkingGeneration;
 
                 Task checkTask = Task.Run(() =>
                 {
@@ -69,11 +72,10 @@ namespace Selmedex
                     System.Threading.Thread.Sleep(1000);
 
                     bool deviceExists = true;
-                    terminateConnectionChecking = false;
 
                     // The loop ends after reporting one disconnection, so it raises at most one
                     // event per start.
-                    while (deviceExists && !terminateConnectionChecking)
+                    while (deviceExists && !terminateConnectionChecking && generation == checkingGeneration)
                     {
                         List<string> devicePorts = null;
 
@@ -104,7 +106,7 @@ namespace Selmedex
                         }
 
                         // If the device was not found, raise a disconnected event.
-                        if (!deviceExists)
+                        if (!deviceExists && !terminateConnectionChecking && generation == checkingGeneration)
                         {
                             USBConnectionEventArgs connectionArgs = new USBConnectionEventArgs
                             {
@@ -121,16 +123,18 @@ namespace Selmedex
                     }
 
                     // Reset for the next thread
-                    terminateConnectionChecking = false;
-                    connectionCheckingRunning = false;
+                    if (generation == checkingGeneration)
+                    {
+                        terminateConnectionChecking = false;
+                        connectionCheckingRunning = false;
+                    }
                 });
             }
         }
 
         /// <summary>
         /// The running flag is cleared at once, so a Start call made before the old task notices
-        /// termination can launch a second loop. The new loop also resets
-        /// terminateConnectionChecking.
+        /// termination launches a new loop. The old loop then ends without reporting.
         /// </summary>
         public void StopConnectionChecking()
         {
