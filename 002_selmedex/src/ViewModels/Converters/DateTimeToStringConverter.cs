@@ -22,7 +22,8 @@ namespace Selmedex.ViewModels.Converters
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            String result = (values[0] as Nullable<DateTime>).Value.ToString("F", values[1] as CultureInfo);
+            Nullable<DateTime> date = values[0] as Nullable<DateTime>;
+            String result = date.HasValue ? date.Value.ToString("F", values[1] as CultureInfo) : String.Empty;
 
             return result;
         }
