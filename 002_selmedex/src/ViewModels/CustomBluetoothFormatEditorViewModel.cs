@@ -3,6 +3,7 @@ using Selmedex.Commands;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 
 namespace Selmedex.ViewModels
@@ -263,9 +264,9 @@ namespace Selmedex.ViewModels
                 if (CustomFormatName != null && CustomFormatName.Length > 0)
                 {
                     string fileName = CustomFormatName;
-                    // The name test is an exact, case-sensitive match against the names read from
+                    // The name test is a case-insensitive match against the names read from
                     // disk.
-                    if (CustomFormats.Contains(fileName) == false)
+                    if (CustomFormats.Contains(fileName, StringComparer.OrdinalIgnoreCase) == false)
                     {
                         var csvFormat = new CustomBluetoothFormat();
 
