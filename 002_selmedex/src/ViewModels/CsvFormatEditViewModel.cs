@@ -314,7 +314,7 @@ namespace Selmedex.ViewModels
         {
             try
             {
-                if (CustomFormatName != null && CustomFormatName.Length > 0 && !CustomFormats.Contains(CustomFormatName))
+                if (CustomFormatName != null && CustomFormatName.Length > 0 && !CustomFormats.Contains(CustomFormatName, StringComparer.OrdinalIgnoreCase))
                 {
                     // The new file holds an empty format; the fields being edited are not written
                     // until Save.

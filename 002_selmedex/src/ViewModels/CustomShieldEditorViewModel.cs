@@ -3,6 +3,7 @@ using Selmedex.ShieldEditor;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 
 namespace Selmedex.ViewModels
@@ -261,7 +262,7 @@ namespace Selmedex.ViewModels
                 if (CustomFormatName != null && CustomFormatName.Length > 0)
                 {
                     string fileName = CustomFormatName;
-                    if (CustomFormats.Contains(fileName) == false)
+                    if (CustomFormats.Contains(fileName, StringComparer.OrdinalIgnoreCase) == false)
                     {
                         var csvFormat = new CustomShieldFormat();
 
