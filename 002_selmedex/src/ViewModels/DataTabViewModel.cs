@@ -165,9 +165,9 @@ namespace Selmedex.ViewModels
                         calDue = Convert.ToDateTime(DataInterface.GetI2CalibrationDueDate(selectedActivityID));
                     }   
                 }
-                // This uses the device controller's CSV culture, while Receive refills with the
-                // display culture.
-                PopulateFileContentGrid(selectedActivityID, model, calDue, dataModel.CsvCulture);
+                // This uses the display culture, falling back to the device controller's CSV
+                // culture until a display culture has been received.
+                PopulateFileContentGrid(selectedActivityID, model, calDue, displayCulture ?? dataModel.CsvCulture);
                 if (PropertyChanged != null)
                     PropertyChanged(this, new PropertyChangedEventArgs("SelectedLog"));
             }
