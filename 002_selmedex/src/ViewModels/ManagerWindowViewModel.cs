@@ -199,6 +199,7 @@ namespace Selmedex.ViewModels
 				return;
 			}
 
+			ArrayList logsToUpload = selectedLogsFromUI != null ? new ArrayList(selectedLogsFromUI) : null;
 			// The upload runs off the UI thread, so the cursor changes go through the Dispatcher.
 			// The property setters and MessageBox calls here run on the worker thread.
 			Task readILogTask = Task.Run(() =>
@@ -209,12 +210,12 @@ namespace Selmedex.ViewModels
 					{
 						Mouse.OverrideCursor = Cursors.Wait;
 					}));
-					int totalNumberOfFiles = selectedLogsFromUI.Count;
-					for (int i = 0; i < selectedLogsFromUI.Count; i++)
+					int totalNumberOfFiles = logsToUpload.Count;
+					for (int i = 0; i < logsToUpload.Count; i++)
 					{
 						// A selected item that isn't a LogTableEntry becomes null here and throws
 						// on the next line; the catch below then stops the rest of the batch.
-						LogTableEntry selectedLog = selectedLogsFromUI[i] as LogTableEntry;
+						LogTableEntry selectedLog = logsToUpload[i] as LogTableEntry;
 
 						long activityID = selectedLog.ActivityID;
 						string model = DataInterface.GetModelName(activityID);
