@@ -903,11 +903,10 @@ namespace Selmedex.ViewModels
                     if (this.updateUTCTimeZoneOnLocator)
                     {
                         MessageBoxResult result =
-                            System.Windows.MessageBox.Show(string.Format("Are you sure you want to update the locator UTC Time Zone to {0}?", value));
-                        // A plain MessageBox.Show has only an OK button, so this branch runs
-                        // whenever the box is closed by OK; if the user cancels in a box with more
-                        // buttons, the field keeps its old value.
-                        if (result == MessageBoxResult.OK || result == MessageBoxResult.Yes)
+                            System.Windows.MessageBox.Show(string.Format("Are you sure you want to update the locator UTC Time Zone to {0}?", value), string.Empty, MessageBoxButton.YesNo);
+                        // The box offers Yes and No, so this branch runs only when the user
+                        // answers Yes; otherwise the field keeps its old value.
+                        if (result == MessageBoxResult.Yes)
                         {
                             // The locator is updated before the field changes, so if the update
                             // throws, the selection on screen stays at the previous zone.
