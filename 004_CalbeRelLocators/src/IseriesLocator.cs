@@ -733,7 +733,7 @@ namespace CalbeRel.Locators
             if (str[56] == 'D' && str[57] == 'P')
                 return iSeriesContinuousMessageType.BT1;
             // BT1 looks like this: "FX0650SW03.31 Rtc 06/03/08 16:34:54  Battery 3V FDlogFile       SN591556"
-            if (str[0] == 'D' && str[1] == 'P')
+            if (str[0] == 'D' && str[1] == 'P' && str.Length >= 62)
                 return iSeriesContinuousMessageType.BT2;
             return iSeriesContinuousMessageType.Invalid;
             }
@@ -1846,7 +1846,7 @@ namespace CalbeRel.Locators
                             // If not, move on to old ones
                             if (newFileStart <= 0 || newFileEnd <= 0)
                             {
-                                searchStage = 8;
+                                searchStage = 4;
                             }
                             else
                             {

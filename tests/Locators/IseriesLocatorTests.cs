@@ -191,6 +191,19 @@ namespace Tests.Locators
         }
 
         [TestMethod]
+        public void ADateSearchWithNoNewFilesSearchesTheOldOnes()
+        {
+            Connect();
+            device.Files.Clear();
+            device.AddFile(8, new DateTime(2009, 2, 2), 2);
+            device.AddFile(9, new DateTime(2009, 2, 2), 3);
+            EnterDownloadMode();
+
+            FileList day = Search(new DateTime(2009, 2, 2));
+            Assert.AreEqual("0-0 8-9", string.Format("{0}-{1} {2}-{3}", day.newFileStart, day.newFileEnd, day.oldFileStart, day.oldFileEnd));
+        }
+
+        [TestMethod]
         public void RangeDownloadWritesCsvFilesThatReadBackAsTheLogLines()
         {
             Connect();
