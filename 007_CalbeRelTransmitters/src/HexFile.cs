@@ -18,8 +18,7 @@ namespace CalbeRel.Transmitters
 
             try
             {
-                TextReader tr = new StreamReader(fileName);
-
+                using (TextReader tr = new StreamReader(fileName))
                 while (true)
                 {
                     line = tr.ReadLine();
