@@ -13,7 +13,7 @@ namespace Selmedex.Commands
         /// </summary>
         public override void Execute(object parameter)
         {
-            Model.SelectTab(4);
+            Model.SelectTab((int)MainWindowViewModel.eTab.TAB_CONFIGURATION);
         }
     }
 } // End Namespace.

@@ -13,7 +13,7 @@ namespace Selmedex.Commands
         /// </summary>
         public override void Execute(object parameter)
         {
-            Model.SelectTab(2);
+            Model.SelectTab((int)MainWindowViewModel.eTab.TAB_DATA);
         }
     }
 } // End Namespace.

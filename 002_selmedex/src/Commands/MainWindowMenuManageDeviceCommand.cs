@@ -13,7 +13,7 @@ namespace Selmedex.Commands
         /// </summary>
         public override void Execute(object parameter)
         {
-            Model.SelectTab(0);
+            Model.SelectTab((int)MainWindowViewModel.eTab.TAB_MANAGE_DEVICE);
         }
     }
 } // End Namespace.

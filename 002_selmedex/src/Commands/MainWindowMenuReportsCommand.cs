@@ -13,7 +13,7 @@ namespace Selmedex.Commands
         /// </summary>
         public override void Execute(object parameter)
         {
-            Model.SelectTab(3);
+            Model.SelectTab((int)MainWindowViewModel.eTab.TAB_REPORTS);
         }
     }
 } // End Namespace.

@@ -256,12 +256,12 @@ namespace Selmedex.ViewModels
 		/// </summary>
 		public void SelectTab()
 		{
-			this.ManageDeviceTabMenuItemBackgroundColour    = (this.SelectedTabIndex == 0) ? SystemColors.MenuHighlightBrush : null;
-			this.RetrieveLogsTabMenuItemBackgroundColour    = (this.SelectedTabIndex == 1) ? SystemColors.MenuHighlightBrush : null;
-			this.DataTabMenuItemBackgroundColour            = (this.SelectedTabIndex == 2) ? SystemColors.MenuHighlightBrush : null;
-			this.ReportsTabMenuItemBackgroundColour         = (this.SelectedTabIndex == 3) ? SystemColors.MenuHighlightBrush : null;
-			this.ConfigurationTabMenuItemBackgroundColour   = (this.SelectedTabIndex == 4) ? SystemColors.MenuHighlightBrush : null;
-			this.CalMasterTabMenuItemBackgroundColour       = (this.SelectedTabIndex == 5) ? SystemColors.MenuHighlightBrush : null;
+			this.ManageDeviceTabMenuItemBackgroundColour    = (this.SelectedTabIndex == (int)eTab.TAB_MANAGE_DEVICE) ? SystemColors.MenuHighlightBrush : null;
+			this.RetrieveLogsTabMenuItemBackgroundColour    = (this.SelectedTabIndex == (int)eTab.TAB_RETRIEVE_LOGS) ? SystemColors.MenuHighlightBrush : null;
+			this.DataTabMenuItemBackgroundColour            = (this.SelectedTabIndex == (int)eTab.TAB_DATA) ? SystemColors.MenuHighlightBrush : null;
+			this.ReportsTabMenuItemBackgroundColour         = (this.SelectedTabIndex == (int)eTab.TAB_REPORTS) ? SystemColors.MenuHighlightBrush : null;
+			this.ConfigurationTabMenuItemBackgroundColour   = (this.SelectedTabIndex == (int)eTab.TAB_CONFIGURATION) ? SystemColors.MenuHighlightBrush : null;
+			this.CalMasterTabMenuItemBackgroundColour       = (this.SelectedTabIndex == (int)eTab.TAB_CALMASTER) ? SystemColors.MenuHighlightBrush : null;
 		}
 
 		/// <summary>
