@@ -81,8 +81,8 @@ namespace Selmedex.CalibrationCertificate
             XFont fontWingdingsSimple = new XFont("WingDings", 10, XFontStyleEx.Regular);
             XFont fontWingdingsBold = new XFont("WingDings", 10, XFontStyleEx.Bold);
             XFont smallFont = new XFont("Arial", 8, XFontStyleEx.Regular);
-            XFont zipCode = new XFont("Arial", 6, XFontStyleEx.Regular);
-            XFont zipCodeBold = new XFont("Arial", 6, XFontStyleEx.Bold);
+            XFont addressFont = new XFont("Arial", 6, XFontStyleEx.Regular);
+            XFont addressFontBold = new XFont("Arial", 6, XFontStyleEx.Bold);
 
             // Each layout rectangle starts at the text origin and is page-sized, so with TopLeft
             // alignment only the x and y act as an anchor and long lines are not wrapped.
@@ -311,14 +311,14 @@ namespace Selmedex.CalibrationCertificate
             // XTextFormatter wraps within the rectangle and, unlike gfx.DrawString, honours line
             // breaks, which is why the address is drawn through it.
             tf1.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Justify;
-            tf1.DrawString(address, zipCode, XBrushes.Black, layout1, XStringFormats.TopLeft);
+            tf1.DrawString(address, addressFont, XBrushes.Black, layout1, XStringFormats.TopLeft);
 
             // The second box is 9 points tall, so it holds a single 6-point line; a longer link
             // would be cut off.
             layout1 = new XRect(460, 776.25, 108, 9);
             gfx.DrawRectangle(XBrushes.White, layout1);
             tf1.Alignment = PdfSharp.Drawing.Layout.XParagraphAlignment.Justify;
-            tf1.DrawString(hyperLink, zipCodeBold, XBrushes.Black, layout1, XStringFormats.TopLeft);
+            tf1.DrawString(hyperLink, addressFontBold, XBrushes.Black, layout1, XStringFormats.TopLeft);
             #endregion
         }
 

@@ -727,10 +727,10 @@ namespace Selmedex.DataModels
                         InventoryChunk = response.data as List<Setting>;
                         I2InventoryDataModel.Device = GetSettingsValue("Dev", InventoryChunk);
                         I2InventoryDataModel.SerialNumber = GetSettingsValue("S/N", InventoryChunk);
-                        string test = GetSettingsValue("TimeZone", InventoryChunk);
+                        string timeZoneValue = GetSettingsValue("TimeZone", InventoryChunk);
                         // An absent TimeZone leaves the previous UTCTimeZone unchanged. It is an
                         // index into the CsvManager offset table used by DisplayDDConfig.
-                        if (test != string.Empty)
+                        if (timeZoneValue != string.Empty)
                         {
                             I2InventoryDataModel.UTCTimeZone = Int32.Parse(GetSettingsValue("TimeZone", InventoryChunk));
                         }
@@ -1047,7 +1047,7 @@ namespace Selmedex.DataModels
                     try
                     {
                         response_dict = response.data as Dictionary<string, JToken>;
-                        uint earliestTime = 0;
+                        uint latestTime = 0;
                         if (response_dict.ContainsKey("FaultCodes"))
                         {
                             List<JToken> faultCodes = JsonConvert.DeserializeObject<List<JToken>>(response_dict["FaultCodes"].ToString());
@@ -1058,9 +1058,9 @@ namespace Selmedex.DataModels
                                 // "Code" field, otherwise the catch below reports an error.
                                 Dictionary<string, JToken> codeLine = JsonConvert.DeserializeObject<Dictionary<string, JToken>>(code.ToString());
                                 uint time = uint.Parse(codeLine["Date"].ToString());
-                                if (int.Parse(codeLine["Date"].ToString()) > earliestTime)
+                                if (int.Parse(codeLine["Date"].ToString()) > latestTime)
                                 {
-                                    earliestTime = time;
+                                    latestTime = time;
                                     I2SystemDataModel.LatestFaultCode = codeLine["Code"].ToString();
                                 }
                             }
@@ -1161,9 +1161,9 @@ namespace Selmedex.DataModels
             CsvManager manager = new CsvManager();
             string healthCheckString = GetSettingsValue("HealthCheckDate", ConfigChunk);
 
-            uint launchProtocolHasStarted = 0;
+            uint healthCheckUnixTime = 0;
             // A non-numeric or empty value leaves HealthCheckDate unchanged.
-            if (uint.TryParse(healthCheckString, out launchProtocolHasStarted))
+            if (uint.TryParse(healthCheckString, out healthCheckUnixTime))
             {
                 DateTime healthCheckDate = UnixTime.convertFromUnix(uint.Parse(healthCheckString));
                 // The UTC-marked value set here is replaced by the zone-shifted value below, so
@@ -1354,9 +1354,9 @@ namespace Selmedex.DataModels
             // rather than left unchanged.
             List<Setting> cfgChunk = new List<Setting>();
 
-            var blankList = ShieldFieldList.GetFullFieldList();
+            var fullFieldList = ShieldFieldList.GetFullFieldList();
 
-            foreach (CustomShieldField field in blankList.Fields)
+            foreach (CustomShieldField field in fullFieldList.Fields)
             {
                 switch (field.Name)
                 {
@@ -1643,7 +1643,6 @@ namespace Selmedex.DataModels
                                                         headerRecord.ConvertFromBase64(logHeader);
                                                         break;
                                                     case Selmedex.Enumerations.LogEntryType.ROW:
-                                                        int RA = logRow.Length;
                                                         // This is the record size the decoder expects from
                                                         // LogEntry.ReadLogEntryFromByteArray. The 56-byte
                                                         // buffer is reused for every record, so each

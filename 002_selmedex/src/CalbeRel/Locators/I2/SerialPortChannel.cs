@@ -145,7 +145,7 @@ namespace CalbeRel.Locators.I2
         {
             ComPortFinder portFinder = new ComPortFinder();
 
-            List<string> leicLocatortPortNames = portFinder.GetPortsFromRegistry("Alrinor Transmitter");
+            List<string> alvetraTransmitterPortNames = portFinder.GetPortsFromRegistry("Alrinor Transmitter");
             List<string> standardDriverNames = new List<string> { "DD Locator", "iCat Virtual" };
 
             List<string> alvetraLocatorPortNames = portFinder.GetPortsFromRegistry(standardDriverNames);
