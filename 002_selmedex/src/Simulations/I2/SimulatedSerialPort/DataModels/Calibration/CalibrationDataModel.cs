@@ -57,10 +57,10 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Calibration
         public void HandleCalibrationMessage(string ic, ref string messageToWrite, ITimeConverter<UInt32, DateTime> timeConverter)
         {
             string messageID = ExtractMessageID(ic);
-            JObject accountObject = ExtractMessage(ic);
+            JObject jsonObject = ExtractMessage(ic);
             string header = "62509," + messageID + ",001,001,";
 
-            switch ((string)accountObject["Cmd"])
+            switch ((string)jsonObject["Cmd"])
             {
                 case "GetCalRecords":
                     messageToWrite = header + "000,{\"Mod\":\"Cal\",\"CalVerifyInfo\":{\"LastGoodDate\":" + timeConverter.ConvertTo(LastGoodDate) + "}}";

@@ -99,15 +99,15 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
         public void HandleConfigurationMessage(string ic, ref string messageToWrite, ITimeConverter<UInt32, DateTime> timeConverter)
         {
             string messageID = ExtractMessageID(ic);
-            JObject accountObject = ExtractMessage(ic);
+            JObject jsonObject = ExtractMessage(ic);
 
-            string cmd = (string)accountObject["Cmd"];
+            string cmd = (string)jsonObject["Cmd"];
             string item = string.Empty;
             string itemValue = string.Empty;
 
             // Every key other than Mod and Cmd overwrites item, so if a Set carries several
             // settings, only the last one in the object is applied.
-            foreach (var element in accountObject)
+            foreach (var element in jsonObject)
             {
                 if (element.Key != "Mod" && element.Key != "Cmd")
                 {
@@ -129,8 +129,8 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
             {
                 // Get names its target in an "Item" key. The loop above would have picked up
                 // "Item" itself as the item name, so it is read again here.
-                item = (string)accountObject["Item"];
-                GenerateGetResponse(accountObject, item, ref itemValue);
+                item = (string)jsonObject["Item"];
+                GenerateGetResponse(jsonObject, item, ref itemValue);
                 // itemValue is inserted as raw JSON: numbers bare, strings already quoted,
                 // SwingLimit as an object. An unknown item leaves it empty, and the reply then
                 // becomes invalid JSON ("X":}).
@@ -268,10 +268,10 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
                     SwingAlert = bool.Parse(itemValue) ? SwingAlert.ENABLED : SwingAlert.DISABLED;
                     break;
                 case "SwingLimit":
-                    JObject accountObject = (JObject)JObject.Parse(itemValue);
-                    SwingLimit.XLimit = UInt32.Parse((String)accountObject["XLimit"]);
-                    SwingLimit.YLimit = UInt32.Parse((String)accountObject["YLimit"]);
-                    SwingLimit.ZLimit = UInt32.Parse((String)accountObject["ZLimit"]);
+                    JObject jsonObject = (JObject)JObject.Parse(itemValue);
+                    SwingLimit.XLimit = UInt32.Parse((String)jsonObject["XLimit"]);
+                    SwingLimit.YLimit = UInt32.Parse((String)jsonObject["YLimit"]);
+                    SwingLimit.ZLimit = UInt32.Parse((String)jsonObject["ZLimit"]);
                     break;
                 case "CalibAlert":
                     CalibrationAlert = int.Parse(itemValue) == 1 ? true : false;
@@ -284,7 +284,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
         /// CalCheck and RTCFailLockout as true/false), dates as
         /// Unix seconds, and text as a quoted string.
         /// </summary>
-        private void GenerateGetResponse(JObject accountObject, string item, ref string itemValue)
+        private void GenerateGetResponse(JObject jsonObject, string item, ref string itemValue)
         {
             HandleAlarmsGetMessage(item, ref itemValue);
 

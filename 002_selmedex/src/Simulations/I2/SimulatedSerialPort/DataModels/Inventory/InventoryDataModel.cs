@@ -115,9 +115,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
         /// outside the switch keeps the passed-in itemValue, which the caller leaves empty, so the
         /// reply ends in "\"item\":}".
         /// </summary>
-        private string GenerateGetMessage(out string messageToWrite, string messageID, JObject accountObject, out string item, string itemValue)
+        private string GenerateGetMessage(out string messageToWrite, string messageID, JObject jsonObject, out string item, string itemValue)
         {
-            item = (string)accountObject["Item"];
+            item = (string)jsonObject["Item"];
 
             switch (item)
             {
@@ -166,7 +166,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
         /// Applies itemValue to the named field and returns only the reply header. An item outside
         /// the switch changes nothing and still gets the same reply.
         /// </summary>
-        private string GenerateSetMessage(ITimeConverter<uint, DateTime> timeConverter, string messageID, JObject accountObject, string item, string itemValue)
+        private string GenerateSetMessage(ITimeConverter<uint, DateTime> timeConverter, string messageID, JObject jsonObject, string item, string itemValue)
         {
             switch (item)
             {
@@ -187,7 +187,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
                 case InventoryMessages.SetMode:
                     // Reads the token again from the request instead of using itemValue. The int
                     // cast does not check that the number is a defined SetMode value.
-                    SetMode = (SetMode)(int.Parse(accountObject.GetValue(item).ToString()));
+                    SetMode = (SetMode)(int.Parse(jsonObject.GetValue(item).ToString()));
                     break;
                 case InventoryMessages.TimeZone:
                     TimeZone = int.Parse(itemValue);
@@ -283,13 +283,13 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
 
         public void ParseString(string ic)
         {
-            var accountObject = JObject.Parse(ic);
-            Site = (string)accountObject["Site"];
-            ProcessType = (int)accountObject["Process"];
-            Tester = (string)accountObject["Tester"];
-            Result = (int)accountObject["Result"];
+            var jsonObject = JObject.Parse(ic);
+            Site = (string)jsonObject["Site"];
+            ProcessType = (int)jsonObject["Process"];
+            Tester = (string)jsonObject["Tester"];
+            Result = (int)jsonObject["Result"];
             // Casting to uint throws if Date is missing or negative.
-            ManufactureDate = UnixTime.Instance.ConvertFrom((uint)accountObject["Date"]);
+            ManufactureDate = UnixTime.Instance.ConvertFrom((uint)jsonObject["Date"]);
         }
     }
 
@@ -313,11 +313,11 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
 
         public void ParseString(string ic)
         {
-            var accountObject = JObject.Parse(ic);
-            Centre = (string)accountObject["Centre"];
+            var jsonObject = JObject.Parse(ic);
+            Centre = (string)jsonObject["Centre"];
             // The int is cast to ServiceType without checking that it is a defined value.
-            ServiceType = (ServiceType)(int)accountObject["Type"];
-            ServiceDate = UnixTime.Instance.ConvertFrom((uint)accountObject["Date"]);
+            ServiceType = (ServiceType)(int)jsonObject["Type"];
+            ServiceDate = UnixTime.Instance.ConvertFrom((uint)jsonObject["Date"]);
         }
     }
     
@@ -352,16 +352,16 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Inventory
         /// </summary>
         public void ParseString(string info)
         {
-            var accountObject = JObject.Parse(info);
-            CompanyName = (string)accountObject["CoName"];
-            CompanyUrl = (string)accountObject["CoHlpURL"];
-            CompanyPhoneNumber = (string)accountObject["CoPhone"];
-            CompanyEmail = (string)accountObject["CoMail"];
-            UserName = (string)accountObject["UsName"];
-            UserContactName= (string)accountObject["UsCtctName"] ;
-            UserUrl = (string)accountObject["UsURL"];
-            UserPhoneNumber = (string)accountObject["UsPhone"];
-            Information = (string)accountObject["Info"];
+            var jsonObject = JObject.Parse(info);
+            CompanyName = (string)jsonObject["CoName"];
+            CompanyUrl = (string)jsonObject["CoHlpURL"];
+            CompanyPhoneNumber = (string)jsonObject["CoPhone"];
+            CompanyEmail = (string)jsonObject["CoMail"];
+            UserName = (string)jsonObject["UsName"];
+            UserContactName= (string)jsonObject["UsCtctName"] ;
+            UserUrl = (string)jsonObject["UsURL"];
+            UserPhoneNumber = (string)jsonObject["UsPhone"];
+            Information = (string)jsonObject["Info"];
         }
 
         public override string ToString()

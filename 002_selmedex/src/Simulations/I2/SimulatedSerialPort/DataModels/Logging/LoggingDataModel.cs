@@ -38,19 +38,19 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
         /// </summary>
         public void HandleLoggingMessage(string message, ref string response, ITimeConverter<uint, DateTime> timeConverter) {
             string messageID = ExtractMessageID(message);
-            JObject accountObject = ExtractMessage(message);
-            switch((string)accountObject["Cmd"]){
+            JObject jsonObject = ExtractMessage(message);
+            switch((string)jsonObject["Cmd"]){
                 case "GetDatesLogged":
                     response = this.GetLogsDateRange(messageID, timeConverter);
                     break;
                 case "OpenSessionsByDateRange":
-                    response = this.OpenSessionQuery(accountObject, messageID);
+                    response = this.OpenSessionQuery(jsonObject, messageID);
                     break;
                 case "NextSessionByDateRange":
                     response = this.GetNextSession(messageID);
                     break;
                 case "OpenLogsBySession":
-                    response = this.OpenLog(accountObject, messageID);
+                    response = this.OpenLog(jsonObject, messageID);
                     break;
                 case "NextLogEntry":
                     response = this.GetNextLogEntry(messageID);
@@ -128,8 +128,8 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
         /// Matches against every session, so if several share a name the last match is the one
         /// selected. The session is read from its header on.
         /// </summary>
-        private string OpenLog(JObject accountObject, string messageID) {
-            string id = (string)accountObject["SessionId"];
+        private string OpenLog(JObject jsonObject, string messageID) {
+            string id = (string)jsonObject["SessionId"];
 
 
             string response = string.Empty;
@@ -196,14 +196,14 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
         /// already open and 018 when no session falls in range; the query opens only when at least
         /// one session matches.
         /// </summary>
-        private string OpenSessionQuery(JObject accountObject, string messageID) {
+        private string OpenSessionQuery(JObject jsonObject, string messageID) {
             string response = string.Empty;
             // Check status first
             if (!this.QueryOpened)
             {
                 // Convert unix timespamp to DateTime
-                uint startDate = (uint)accountObject["DateRange"]["StartDate"];
-                uint endDate = (uint)accountObject["DateRange"]["EndDate"];
+                uint startDate = (uint)jsonObject["DateRange"]["StartDate"];
+                uint endDate = (uint)jsonObject["DateRange"]["EndDate"];
 
                 DateTime start = UnixTime.Instance.ConvertFrom(startDate);
                 DateTime end = UnixTime.Instance.ConvertFrom(endDate);
@@ -290,9 +290,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
             // Takes the text from the first '{' to the last '}', so any nested JSON stays inside
             // the object that is parsed.
             string buffer = ic.Substring(begin, end - begin + 1);
-            JObject accountObject = JObject.Parse(buffer);
+            JObject jsonObject = JObject.Parse(buffer);
 
-            return accountObject;
+            return jsonObject;
         }
 
         /// <summary>
