@@ -240,12 +240,12 @@ namespace Selmedex.ViewModels
 
             if (window.Continue)
             {
-                DXShieldCalMasterForgotDetails validator = new DXShieldCalMasterForgotDetails();
-                await validator.RunAsync(model.EmailAddress);
+                DXShieldCalMasterForgotDetails forgotDetailsRequest = new DXShieldCalMasterForgotDetails();
+                await forgotDetailsRequest.RunAsync(model.EmailAddress);
 
                 // Only HTTP 200 counts as found. Any other status, or no response, shows the retry
                 // message.
-                if (validator.ResponseMessage != null && validator.ResponseMessage.StatusCode == HttpStatusCode.OK)
+                if (forgotDetailsRequest.ResponseMessage != null && forgotDetailsRequest.ResponseMessage.StatusCode == HttpStatusCode.OK)
                 {
                     MessageBox.Show("A link has been sent to your email address." + Environment.NewLine +
                                     "Please click on this link to change your password.");
@@ -306,11 +306,11 @@ namespace Selmedex.ViewModels
         {
             // Calculate the progress of each test group
 
-            int speakerMicPassCount = 0;
+            int peripheralPassCount = 0;
             int rtcPassCount = 0;
 
-            int noiseKhzPassCount = 0;
-            int topTxKhzPassCount = 0;
+            int phase8kHzPassCount = 0;
+            int phase33kHzPassCount = 0;
 
             foreach (string key in verificationResults.Peripherals.Keys)
             {
@@ -319,7 +319,7 @@ namespace Selmedex.ViewModels
                     if (verificationResults.Peripherals[key] == "pass")
                     {
                         calibrationVerificationTest1Results[key] = true;
-                        speakerMicPassCount++;
+                        peripheralPassCount++;
                     }
                 }
             }
@@ -347,7 +347,7 @@ namespace Selmedex.ViewModels
                         if (verPhase.Reading.Outcome == "Pass")
                         {
                             calibrationVerificationTest3Results[verPhase.Name] = true;
-                            noiseKhzPassCount++;
+                            phase8kHzPassCount++;
                         }
                     }
                 }
@@ -358,7 +358,7 @@ namespace Selmedex.ViewModels
                         if (verPhase.Reading.Outcome == "Pass")
                         {
                             calibrationVerificationTest4Results[verPhase.Name] = true;
-                            topTxKhzPassCount++;
+                            phase33kHzPassCount++;
                         }
                     }
                 }
@@ -367,10 +367,10 @@ namespace Selmedex.ViewModels
             // Integer percentage, rounded down. For example, 3 of 8 peripherals gives 300 / 8 =
             // 37. Rows 0 to 3 match groups 1 to 4. The group dictionaries always hold 8, 1, 4 and
             // 4 entries, so the divisor is never zero.
-            CalibrationVerificationTable[0].ProgressPercentage = (speakerMicPassCount * 100) / calibrationVerificationTest1Results.Count;
+            CalibrationVerificationTable[0].ProgressPercentage = (peripheralPassCount * 100) / calibrationVerificationTest1Results.Count;
             CalibrationVerificationTable[1].ProgressPercentage = (rtcPassCount * 100) / calibrationVerificationTest2Results.Count;
-            CalibrationVerificationTable[2].ProgressPercentage = (noiseKhzPassCount * 100) / calibrationVerificationTest3Results.Count;
-            CalibrationVerificationTable[3].ProgressPercentage = (topTxKhzPassCount * 100) / calibrationVerificationTest4Results.Count;
+            CalibrationVerificationTable[2].ProgressPercentage = (phase8kHzPassCount * 100) / calibrationVerificationTest3Results.Count;
+            CalibrationVerificationTable[3].ProgressPercentage = (phase33kHzPassCount * 100) / calibrationVerificationTest4Results.Count;
 
             // Raised so that bindings on the table refresh after the entries' percentages change.
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("CalibrationVerificationTable"));

@@ -199,10 +199,10 @@ namespace Selmedex.ViewModels
             // Offers every culture known to the framework as a CSV format, each in the form
             // "NativeName\t[code]". The invariant culture has an empty code, so its entry ends in
             // "\t[]". Selecting it yields an empty code and therefore the invariant culture.
-            CultureInfo[] ci = CultureInfo.GetCultures(CultureTypes.AllCultures);
-            foreach (var and in ci)
+            CultureInfo[] cultures = CultureInfo.GetCultures(CultureTypes.AllCultures);
+            foreach (var culture in cultures)
             {
-                this.CsvFormats.Add(and.NativeName + "\t[" + and.ToString() + "]");
+                this.CsvFormats.Add(culture.NativeName + "\t[" + culture.ToString() + "]");
             }
         }
 
@@ -3167,8 +3167,8 @@ namespace Selmedex.ViewModels
 
                 // Requires the "NativeName\t[code]" form. A value without a tab has no second part
                 // and throws IndexOutOfRangeException before the setting is saved.
-                string[] cultureInfo = this.selectedCulture.Split('\t');
-                string lang = cultureInfo[1].Trim('[', ']');
+                string[] parts = this.selectedCulture.Split('\t');
+                string lang = parts[1].Trim('[', ']');
 
                 // Stores the bare code, for example "de". DisplaySupportedLanguages later compares
                 // this stored value against each entry's code to preselect a language.
@@ -3273,14 +3273,14 @@ namespace Selmedex.ViewModels
         {
             try
             {
-                CultureInfo pi = new CultureInfo(newLanguage);
-                Thread.CurrentThread.CurrentCulture = pi;
-                Thread.CurrentThread.CurrentUICulture = pi;
+                CultureInfo culture = new CultureInfo(newLanguage);
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = culture;
                 // The CultureInfo setter also refreshes labels, rebuilds the help menu and sets
                 // SelectedCsvFormat. That means the locator's culture is set once there and again
                 // on the next line.
-                this.CultureInfo = pi;
-                this.controller.ISeriesDataModel.CurrentLocator.SetCulture(pi);
+                this.CultureInfo = culture;
+                this.controller.ISeriesDataModel.CurrentLocator.SetCulture(culture);
             }
             catch (Exception e)
             {

@@ -202,7 +202,7 @@ namespace Selmedex.ViewModels
 			ArrayList logsToUpload = selectedLogsFromUI != null ? new ArrayList(selectedLogsFromUI) : null;
 			// The upload runs off the UI thread, so the cursor changes go through the Dispatcher.
 			// The property setters and MessageBox calls here run on the worker thread.
-			Task readILogTask = Task.Run(() =>
+			Task uploadTask = Task.Run(() =>
 			{
 				try
 				{

@@ -448,13 +448,13 @@ namespace Selmedex.ViewModels
         }
 
         /// <summary>
-        /// Shows a modal open-file dialog. folderName is overwritten only when the user confirms.
+        /// Shows a modal open-file dialog. fileName is overwritten only when the user confirms.
         /// On cancel or close the method returns false and the caller's value is unchanged.
         /// </summary>
-        public bool GetOpenFileName(ref string folderName, string extension, string filter)
+        public bool GetOpenFileName(ref string fileName, string extension, string filter)
         {
             OpenFileDialog dlg = new OpenFileDialog();
-            dlg.FileName = folderName;
+            dlg.FileName = fileName;
             dlg.DefaultExt = extension;
             dlg.Filter = filter;
 
@@ -464,7 +464,7 @@ namespace Selmedex.ViewModels
                 return false;
             }
 
-            folderName = dlg.FileName;
+            fileName = dlg.FileName;
             return true;
         }
 
@@ -638,14 +638,14 @@ namespace Selmedex.ViewModels
                 case "DownloadMode":
                     if (sender is DeviceController)
                     {
-                        DownloadModeVisibility = SetVisibility(dataModel.DownloadMode);
+                        DownloadModeVisibility = ToVisibility(dataModel.DownloadMode);
                     }
                     break;
 
                 // Bars follow the import flag whatever the sender.
                 case "ImportInProgress":
-                    FileProgressVisibility = SetVisibility(dataModel.ImportInProgress);
-                    OverallProgressVisibility = SetVisibility(dataModel.ImportInProgress);
+                    FileProgressVisibility = ToVisibility(dataModel.ImportInProgress);
+                    OverallProgressVisibility = ToVisibility(dataModel.ImportInProgress);
                     break;
 
                 case "DownloadInProgress":
@@ -654,8 +654,8 @@ namespace Selmedex.ViewModels
                     if ((sender is DeviceController) && (dataModel.SelectedDevice != null) &&
                         ((dataModel.SelectedDevice.DevType == AccessibleDevice.DeviceType.IS) || (dataModel.SelectedDevice.DevType == AccessibleDevice.DeviceType.DD)))
                     {
-                        FileProgressVisibility = SetVisibility(dataModel.DownloadInProgress);
-                        OverallProgressVisibility = SetVisibility(dataModel.DownloadInProgress);
+                        FileProgressVisibility = ToVisibility(dataModel.DownloadInProgress);
+                        OverallProgressVisibility = ToVisibility(dataModel.DownloadInProgress);
                     }
                     break;
             }
@@ -664,7 +664,7 @@ namespace Selmedex.ViewModels
         /// <summary>
         /// False maps to Collapsed, so the hidden element takes no layout space.
         /// </summary>
-        private Visibility SetVisibility(bool visible)
+        private Visibility ToVisibility(bool visible)
         {
             return visible ? Visibility.Visible : Visibility.Collapsed;
         }

@@ -65,27 +65,27 @@ namespace Selmedex.ViewModels
         /// </summary>
         public void ImportFileToDatabase()
         {
-            string textArea = "*.csv";
+            string fileName = "*.csv";
             if (dataModel.ImportInProgress)
                 return;
 
-            // On success the dialog writes the chosen path back into textArea, which then names
+            // On success the dialog writes the chosen path back into fileName, which then names
             // the file to import.
-            if (! GetOpenFileName(ref textArea, "*.csv", "Text documents (.csv)|*.csv"))
+            if (! GetOpenFileName(ref fileName, "*.csv", "Text documents (.csv)|*.csv"))
                 return;
 
-            dataModel.ImportFileToDatabase(textArea, culture);
+            dataModel.ImportFileToDatabase(fileName, culture);
             
         }
         /// <summary>
-        /// Returns true only when the dialog is confirmed; folderName is changed only in that case
+        /// Returns true only when the dialog is confirmed; fileName is changed only in that case
         /// and otherwise keeps its value.
         /// </summary>
-        public bool GetOpenFileName (ref string folderName, string extension, string filter)
+        public bool GetOpenFileName (ref string fileName, string extension, string filter)
         {
             var dlg = new Microsoft.Win32.OpenFileDialog()
             {
-                FileName = folderName,
+                FileName = fileName,
                 DefaultExt = extension,
                 Filter = filter
             };
@@ -97,7 +97,7 @@ namespace Selmedex.ViewModels
             if ((result == false) || (result == null))
                 return false;
 
-            folderName = dlg.FileName;
+            fileName = dlg.FileName;
 
             return true;
         }
