@@ -15,7 +15,7 @@ namespace Selmedex.Commands
         public override void Execute(object parameter)
         {
             PasswordBox passwordBox = parameter as PasswordBox;
-            Model.Login(passwordBox.Password.ToString());
+            Model.Login(passwordBox.Password);
         }
     }
 } // End Namespace.

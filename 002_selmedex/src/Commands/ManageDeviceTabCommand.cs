@@ -55,7 +55,7 @@ namespace Selmedex.Commands
 
 			// A parameter that is not a PasswordBox leaves pw null, and the next line then throws.
 			PasswordBox pw = parameter as PasswordBox;
-			Model.LoginToDxManager((pw).Password.ToString());
+			Model.LoginToDxManager(pw.Password);
 
 		}
 	}

@@ -371,7 +371,7 @@ namespace Selmedex.DataModels {
                         }
 
                         // Exit must reach the locator while the link is still up.
-                        ((Locator)ISeriesDataModel.CurrentLocator).disconnect();
+                        ISeriesDataModel.CurrentLocator.disconnect();
 
                         //Remove the paired device from the device's list of Bluetooth devices.
                         if (selmedex.Properties.Settings.Default.UnpairBluetoothLocators) {
@@ -620,7 +620,7 @@ namespace Selmedex.DataModels {
         /// </summary>
         public void SearchForLogFilesOnDate(DateTime? selectedDate) {
             if (selectedDate.HasValue) {
-                ((Locator)ISeriesDataModel.CurrentLocator).getFileRangeForDate(selectedDate.Value);
+                ISeriesDataModel.CurrentLocator.getFileRangeForDate(selectedDate.Value);
             }
         }
 
@@ -710,7 +710,7 @@ namespace Selmedex.DataModels {
 
         internal void EnterDownloadMode() {
             if (ConnectionType == ConnectionType.ISeries) {
-                ((Locator)ISeriesDataModel.CurrentLocator).enterDownloadMode();
+                ISeriesDataModel.CurrentLocator.enterDownloadMode();
             } else {
                 I2DataModel.Locator.enterLogDownloadMode();
                 I2DataModel.DownloadInProgress = true;
@@ -720,7 +720,7 @@ namespace Selmedex.DataModels {
         internal void AbortDownload() {
             switch (ConnectionType) {
                 case ConnectionType.ISeries:
-                    ((Locator)ISeriesDataModel.CurrentLocator).abortDownload();
+                    ISeriesDataModel.CurrentLocator.abortDownload();
                     break;
 
                 case ConnectionType.DD:
@@ -786,18 +786,18 @@ namespace Selmedex.DataModels {
                     // takes about 8 seconds. The method returns at once, and owner and user are
                     // sent in upper case.
                     Task t = Task.Run(() => {
-                        ((Locator)ISeriesDataModel.CurrentLocator).setDate(dateNow);
+                        ISeriesDataModel.CurrentLocator.setDate(dateNow);
                         Thread.Sleep(2000);
-                        ((Locator)ISeriesDataModel.CurrentLocator).setTime(timeNow);
-                        Thread.Sleep(2000);
-
-                        ((Locator)ISeriesDataModel.CurrentLocator).setContactName(owner.ToUpper());
+                        ISeriesDataModel.CurrentLocator.setTime(timeNow);
                         Thread.Sleep(2000);
 
-                        ((Locator)ISeriesDataModel.CurrentLocator).setUserId(user.ToUpper());
+                        ISeriesDataModel.CurrentLocator.setContactName(owner.ToUpper());
                         Thread.Sleep(2000);
 
-                        ((Locator)ISeriesDataModel.CurrentLocator).setTelephone(telephone);
+                        ISeriesDataModel.CurrentLocator.setUserId(user.ToUpper());
+                        Thread.Sleep(2000);
+
+                        ISeriesDataModel.CurrentLocator.setTelephone(telephone);
                     });
 
                     break;
@@ -824,8 +824,8 @@ namespace Selmedex.DataModels {
             string timeNow = DateTime.Now.ToString("HHmmss");
 
             // Date before time, otherwise date format is restored
-            ((Locator)ISeriesDataModel.CurrentLocator).setDate(dateNow);
-            ((Locator)ISeriesDataModel.CurrentLocator).setTime(timeNow);
+            ISeriesDataModel.CurrentLocator.setDate(dateNow);
+            ISeriesDataModel.CurrentLocator.setTime(timeNow);
         }
 
         internal void CreateIncidentReport(IncidentReport report) {

@@ -1822,7 +1822,7 @@ namespace Selmedex.DataModels
 
         private static void WriteHeader(ushort width, ushort height, BinaryWriter bw)
         {
-            ushort magic = (ushort)0x2565;
+            ushort magic = 0x2565;
 
             bw.Write((byte)'N');
             bw.Write((byte)'I');

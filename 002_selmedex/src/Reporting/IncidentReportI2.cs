@@ -750,7 +750,7 @@ namespace Selmedex.Reporting
                             incidentPeriodModeCounts[ "Tx Auto" ]++;
                             break;
                         case (int)Mode.TX_MANUAL:
-                            var freq = (int)int.Parse( row["DetectionFrequency"].ToString( ) );
+                            var freq = int.Parse( row["DetectionFrequency"].ToString( ) );
                             switch( freq )
                             {
                                 case 3:
@@ -771,7 +771,7 @@ namespace Selmedex.Reporting
                             }
                             break;
                         case (int)Mode.SONDE:
-                            var freq2 = (int)int.Parse( row["DetectionFrequency"].ToString() );
+                            var freq2 = int.Parse( row["DetectionFrequency"].ToString() );
                             switch( freq2 )
                             {
                                 case 3:
@@ -821,7 +821,7 @@ namespace Selmedex.Reporting
                         break;
                     case (int) Mode.TX_MANUAL:
                         criteriaModeCounts[ "Transmitter Sum" ]++;
-                        var freq = (int)int.Parse( row[ "DetectionFrequency" ].ToString( ) );
+                        var freq = int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq )
                         {
                             case 3:
@@ -843,7 +843,7 @@ namespace Selmedex.Reporting
                         break;
                     case (int) Mode.SONDE:
                         criteriaModeCounts[ "Sonde Sum" ]++;
-                        var freq2 = (int)int.Parse( row[ "DetectionFrequency" ].ToString( ) );
+                        var freq2 = int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq2 )
                         {
                             case 3:

@@ -243,7 +243,7 @@ namespace Selmedex.ViewModels
                 // Only the first selected log is passed on through the mediator; an empty
                 // selection sends nothing.
                 if (selectedLogs.Count > 0)
-                    Mediator.SendMessage(this, (object)selectedLogs[0]);
+                    Mediator.SendMessage(this, selectedLogs[0]);
             }
         }
 
@@ -301,7 +301,7 @@ namespace Selmedex.ViewModels
                 {
                     // Sends the first entry of the multi-selection, not SelectedLog; an empty list
                     // throws, and the exception is swallowed by the catch below.
-                    Mediator.SendMessage(this, (object)selectedLogs[0]);
+                    Mediator.SendMessage(this, selectedLogs[0]);
                     Mediator.SendMessage(this, (int)MainWindowViewModel.eTab.TAB_REPORTS);
                 }
                 else

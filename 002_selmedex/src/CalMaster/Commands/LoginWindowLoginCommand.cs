@@ -23,7 +23,7 @@ namespace Selmedex.CalMaster.Commands
 			PasswordBox passwordBox = parameter as PasswordBox;
 
 			DXShieldCalMasterUserValidator validator = new DXShieldCalMasterUserValidator();
-			await validator.RunAsync(Model.EmailAddress, passwordBox.Password.ToString());
+			await validator.RunAsync(Model.EmailAddress, passwordBox.Password);
 
 			// Only a 200 response counts as success; a missing response or any other status shows
 			// the failure text.

@@ -27,10 +27,10 @@ namespace Selmedex.CalMaster.Commands
 
 			// Both boxes must match exactly; on a mismatch no request is sent and a message box is
 			// shown instead.
-			if (passwordBox.Password.ToString() == confirmPasswordBox.Password.ToString())
+			if (passwordBox.Password == confirmPasswordBox.Password)
 			{
 				DXShieldCalMasterUserRegistration validator = new DXShieldCalMasterUserRegistration();
-				await validator.RunAsync(Model.EmailAddress, Model.FirstName, Model.LastName, Model.UserName, Model.Company, Model.AddressLine1, Model.AddressLine2, Model.AddressLine3, Model.Country, passwordBox.Password.ToString());
+				await validator.RunAsync(Model.EmailAddress, Model.FirstName, Model.LastName, Model.UserName, Model.Company, Model.AddressLine1, Model.AddressLine2, Model.AddressLine3, Model.Country, passwordBox.Password);
 
 				// Success needs a response with status 200; a null response or any other status
 				// counts as failure.

@@ -27,11 +27,11 @@ namespace Selmedex.CalMaster.Commands
 
 			// The request is sent only when both boxes hold the same text; otherwise a message box
 			// is shown.
-			if (passwordBox.Password.ToString() == confirmPasswordBox.Password.ToString())
+			if (passwordBox.Password == confirmPasswordBox.Password)
 			{
 
 				DXShieldCalMasterUserRegistration validator = new DXShieldCalMasterUserRegistration();
-				await validator.RunAsync(Model.EmailAddress, Model.FirstName, Model.LastName, Model.UserName, Model.Company, Model.AddressLine1, Model.AddressLine2, Model.AddressLine3, Model.Country, passwordBox.Password.ToString());
+				await validator.RunAsync(Model.EmailAddress, Model.FirstName, Model.LastName, Model.UserName, Model.Company, Model.AddressLine1, Model.AddressLine2, Model.AddressLine3, Model.Country, passwordBox.Password);
 
 				// Only a non-null response with status 200 counts as success; anything else keeps
 				// the window open.

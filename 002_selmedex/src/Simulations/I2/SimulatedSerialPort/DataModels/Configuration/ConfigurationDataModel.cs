@@ -268,7 +268,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Configuration
                     SwingAlert = bool.Parse(itemValue) ? SwingAlert.ENABLED : SwingAlert.DISABLED;
                     break;
                 case "SwingLimit":
-                    JObject jsonObject = (JObject)JObject.Parse(itemValue);
+                    JObject jsonObject = JObject.Parse(itemValue);
                     SwingLimit.XLimit = UInt32.Parse((String)jsonObject["XLimit"]);
                     SwingLimit.YLimit = UInt32.Parse((String)jsonObject["YLimit"]);
                     SwingLimit.ZLimit = UInt32.Parse((String)jsonObject["ZLimit"]);
