@@ -1026,7 +1026,7 @@ namespace CalbeRel.Locators
             try
             {
                 StreamWriter sw = new StreamWriter(filename);
-                string s, xx;
+                string s, markerLabel;
                 // Invariant formatting keeps '.' as the decimal mark. A comma would split a
                 // coordinate into extra arguments to LatLng.
                 string centreLatLong = String.Format(CultureInfo.InvariantCulture.NumberFormat, "{0:0.0000000000},{1:0.0000000000}", latitude, longitude);
@@ -1070,12 +1070,12 @@ namespace CalbeRel.Locators
                         }
 
                         s = ifl.logDateTime.ToString("u");
-                        xx = String.Format("{0}, {1}, {2}", serialNumber, s, ifl.mode);
+                        markerLabel = String.Format("{0}, {1}, {2}", serialNumber, s, ifl.mode);
                         String thisLatLong = String.Format(CultureInfo.InvariantCulture.NumberFormat, "{0:0.0000000000},{1:0.0000000000}", ifl.latitude, ifl.longitude);
 
                         // The label holds the serial number, so it is escaped before going into
                         // the single-quoted string.
-                        sw.WriteLine("  myLabel = '" + jsStringEncode(xx) + "';");
+                        sw.WriteLine("  myLabel = '" + jsStringEncode(markerLabel) + "';");
                         sw.WriteLine("  myLatlng = new google.maps.LatLng(" + thisLatLong + ");");
                         if (pointType == GooglePointType.Circle)
                             sw.WriteLine("  var marker = new google.maps.Marker({position: myLatlng, map: map, title: myLabel, icon: 'http://maps.google.com/mapfiles/kml/pal4/icon57.png'});");

@@ -46,14 +46,14 @@ namespace CalbeRel.Locators.I2
         }
 
         /// <summary>LoadFromStream.</summary>
-        public static bool LoadFromStream(ref HelmholtzRatios obj, System.IO.Stream writer)
+        public static bool LoadFromStream(ref HelmholtzRatios obj, System.IO.Stream stream)
         {
             try
             {
                 // The file holds a flat list of HelmholtzRatio rows because XmlSerializer cannot
                 // write a Dictionary; this method rebuilds the nested map from those rows.
                 XmlSerializer reader = new XmlSerializer(typeof(List<HelmholtzRatio>));
-                List<HelmholtzRatio> list = reader.Deserialize(writer) as List<HelmholtzRatio>;
+                List<HelmholtzRatio> list = reader.Deserialize(stream) as List<HelmholtzRatio>;
 
                 foreach (HelmholtzRatio item in list)
                 {
@@ -112,8 +112,8 @@ namespace CalbeRel.Locators.I2
         {
             try
             {
-                XmlSerializer reader = new XmlSerializer(typeof(List<HelmholtzRatio>));
-                reader.Serialize(writer, obj);
+                XmlSerializer serializer = new XmlSerializer(typeof(List<HelmholtzRatio>));
+                serializer.Serialize(writer, obj);
             }
             catch
             {

@@ -398,8 +398,8 @@ namespace CalbeRel.Transmitters
                     return;
                 }
                 // Do next command
-                byte[] reply = { 0x00, 0x00, 0x00, 0x04 };
-                result = stateHelper_SendCommand(reply);
+                byte[] command = { 0x00, 0x00, 0x00, PicAn1310.ETX };
+                result = stateHelper_SendCommand(command);
 
                 if (result == StateHelperResult.Success)
                 {

@@ -163,17 +163,17 @@ namespace CalbeRel.Transmitters
             }
 
             // calculate checksum
-            byte c1 = 0;
+            byte calculatedChecksum = 0;
             // Sums every character except the two checksum digits, matching how outgoing messages
             // are built.
             for (int j = 0; j < msg.Length - 2; j++)
             {
-                c1 += (byte)msg[j];
+                calculatedChecksum += (byte)msg[j];
             }
 
             // compare
-            string chkstr = msg.Substring(msg.Length - 2);
-            if (chkstr.ToUpper() != c1.ToString("X2"))
+            string receivedChecksum = msg.Substring(msg.Length - 2);
+            if (receivedChecksum.ToUpper() != calculatedChecksum.ToString("X2"))
             {
                 return ErrorType.RecvdInvalidChecksum;
             }

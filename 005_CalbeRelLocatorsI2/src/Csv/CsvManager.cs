@@ -458,8 +458,8 @@ namespace CalbeRel.Locators.I2.Csv
                         // example, index 15 is +3600, so a row read as 10:00:00 becomes 09:00:00.
                         // A UTCTimeZone outside 0..38 throws KeyNotFoundException, and the catch
                         // below turns that into false.
-                        int secondsToMidnightUTC = -UTCTimeZoneOffsetsInSeconds[session.UTCTimeZone];
-                        logEntryDate = logEntryDate.AddSeconds(secondsToMidnightUTC);
+                        int secondsToUtc = -UTCTimeZoneOffsetsInSeconds[session.UTCTimeZone];
+                        logEntryDate = logEntryDate.AddSeconds(secondsToUtc);
 
                         logEntry.UTCDateAndTime = UnixTime.convertToUnix(logEntryDate);
 
@@ -510,19 +510,19 @@ namespace CalbeRel.Locators.I2.Csv
 
 
                         double latitude = 0.0;
-                        GPSStatus gpsStatusLatitude = GPSStatus.NOT_AVAILABLE;
-                        GetGPSCoordinateFromString(splitString[15], ref latitude, ref gpsStatusLatitude);
+                        GPSStatus gpsStatus = GPSStatus.NOT_AVAILABLE;
+                        GetGPSCoordinateFromString(splitString[15], ref latitude, ref gpsStatus);
                         logEntry.GPSLatitude = latitude;
 
 
                         double longitude = 0.0;
-                        // The latitude status variable is reused here, so the longitude field's
+                        // The status variable is reused here, so the longitude field's
                         // status replaces the latitude's. That one value becomes the entry's
                         // GPSStatus.
-                        GetGPSCoordinateFromString(splitString[16], ref longitude, ref gpsStatusLatitude);
+                        GetGPSCoordinateFromString(splitString[16], ref longitude, ref gpsStatus);
                         logEntry.GPSLongitude = longitude;
 
-                        logEntry.GPSStatus = gpsStatusLatitude;
+                        logEntry.GPSStatus = gpsStatus;
 
                         logEntry.NumberOfGPSSatellites = Byte.Parse(splitString[17]);
 
@@ -571,8 +571,8 @@ namespace CalbeRel.Locators.I2.Csv
         {
             // The first entry's health and calibration statuses are the baseline. An empty list
             // throws ArgumentOutOfRangeException here.
-            HealthCheckStatus nextHealthCheckStatus = logEntries[0].HealthCheck;
-            Csv.Enumerations.CalibrationTestStatus nextCalibrationTestStatus = logEntries[0].CalibrationTest;
+            HealthCheckStatus firstHealthCheckStatus = logEntries[0].HealthCheck;
+            Csv.Enumerations.CalibrationTestStatus firstCalibrationTestStatus = logEntries[0].CalibrationTest;
             Boolean healthCheckHasStarted = false;
             Boolean calibrationTestHasStarted = false;
 
@@ -591,7 +591,7 @@ namespace CalbeRel.Locators.I2.Csv
                 // never reset.
                 if (!healthCheckHasStarted)
                 {
-                    if (logEntry.HealthCheck != nextHealthCheckStatus)
+                    if (logEntry.HealthCheck != firstHealthCheckStatus)
                     {
                         healthCheckHasStarted = true;
                     }
@@ -648,7 +648,7 @@ namespace CalbeRel.Locators.I2.Csv
                 // first departs from the first entry's.
                 if (!calibrationTestHasStarted)
                 {
-                    if (logEntry.CalibrationTest != nextCalibrationTestStatus)
+                    if (logEntry.CalibrationTest != firstCalibrationTestStatus)
                     {
                         calibrationTestHasStarted = true;
                     }

@@ -221,30 +221,30 @@ namespace CalbeRel.Locators.I2.Csv
 
             returnval += String.Format("Schema Version: {0}", SchemaVersion) + Environment.NewLine;
 
-            string emailString = new string(Email);
-            returnval += String.Format("Email: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(CompanyWebAddress);
-            returnval += String.Format("Company Web Address: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(CompanyName);
-            returnval += String.Format("Company Name: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(Notes);
-            returnval += String.Format("Notes: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(Model);
-            returnval += String.Format("Model: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(CompanyTelephone);
-            returnval += String.Format("Company Telephone: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(UserTelephone);
-            returnval += String.Format("User Telephone: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(UserName);
-            returnval += String.Format("User Name: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(FirmwareVersion);
-            returnval += String.Format("Firmware Version: {0}", emailString.Remove(emailString.IndexOf("\0"))) + Environment.NewLine;
-            emailString = new string(SerialNumber);
+            string fieldText = new string(Email);
+            returnval += String.Format("Email: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(CompanyWebAddress);
+            returnval += String.Format("Company Web Address: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(CompanyName);
+            returnval += String.Format("Company Name: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(Notes);
+            returnval += String.Format("Notes: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(Model);
+            returnval += String.Format("Model: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(CompanyTelephone);
+            returnval += String.Format("Company Telephone: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(UserTelephone);
+            returnval += String.Format("User Telephone: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(UserName);
+            returnval += String.Format("User Name: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(FirmwareVersion);
+            returnval += String.Format("Firmware Version: {0}", fieldText.Remove(fieldText.IndexOf("\0"))) + Environment.NewLine;
+            fieldText = new string(SerialNumber);
             // SerialNumber is the only field checked before trimming, so a full 6-character serial
             // prints intact.
-            if (emailString.Contains("\0"))
-                emailString = emailString.Remove(emailString.IndexOf("\0"));
-            returnval += String.Format("Serial Number: {0}", emailString) + Environment.NewLine;
+            if (fieldText.Contains("\0"))
+                fieldText = fieldText.Remove(fieldText.IndexOf("\0"));
+            returnval += String.Format("Serial Number: {0}", fieldText) + Environment.NewLine;
             returnval += String.Format("UTC Date and Time: {0}", UnixTime.convertFromUnix(UTCDateAndTime)) + Environment.NewLine +
                 String.Format("Session Date and Time: {0}", UnixTime.convertFromUnix(SessionDateAndTime)) + Environment.NewLine +
                 String.Format("File Length: {0}", FileLength.ToString()) + Environment.NewLine +
