@@ -211,7 +211,7 @@ namespace CalbeRel.LocatorCommunications
                     wclClient.BluetoothParams.Service = wcl.wclUUIDs.SerialPortServiceClass_UUID;
                     // The client read buffer matches RECEIVE_BUFFER_SIZE, so one delivered block
                     // stays within what the local buffer can take from offset zero.
-                    wclClient.Buffers.ReadBuffer = 200000;
+                    wclClient.Buffers.ReadBuffer = RECEIVE_BUFFER_SIZE;
                     wclClient.Transport = wcl.wclTransport.wclTransportBluetooth;
 
                     // Pairing runs before every connect attempt. Its result and any exception are

@@ -1420,8 +1420,8 @@ namespace CalbeRel.Locators
                 }
                 if (str.Length >= (POS_LON + LEN_LON))
                 {
-                    latString = str.Substring(POS_LAT, 10);
-                    lonString = str.Substring(POS_LON, 11);
+                    latString = str.Substring(POS_LAT, LEN_LAT);
+                    lonString = str.Substring(POS_LON, LEN_LON);
                     double dLat;
                     // Coordinates are parsed with the invariant culture so the '.' decimal point
                     // works whatever the PC locale is. A failed parse gives 0, which is then
@@ -1989,7 +1989,7 @@ namespace CalbeRel.Locators
 
                     // Success - move on...
                     int searchResult = dateSearcher.SearchCurrent(currentSearchDate, currentSearchFileDate);
-                    if (searchResult == -1)
+                    if (searchResult == BinaryDateSearch.STILL_LOOKING)
                     {
                         // Need to search some more - ie. more info needed...
                         // Go back to searching state

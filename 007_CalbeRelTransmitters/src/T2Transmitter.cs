@@ -53,7 +53,7 @@ namespace CalbeRel.Transmitters
 
         private int retryCount = 0;
         private bool replyPending = false;
-        long maxRetries = 3;
+        long maxRetries = DEFAULT_RETRIES;
 
         // event transitions
         bool transEnquiry = false;
