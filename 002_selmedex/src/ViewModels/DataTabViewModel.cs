@@ -77,7 +77,7 @@ namespace Selmedex.ViewModels
         private DataTabViewReportsCommand viewReportsMenuItemCommand;
 
         /// <summary>
-        /// CultureInferos type to be able to convert date and time to another countries format.
+        /// CultureInfo to be able to convert date and time to another countries format.
         /// </summary>
         private CultureInfo displayCulture;
 
