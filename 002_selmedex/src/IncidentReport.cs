@@ -503,14 +503,14 @@ namespace Selmedex
 				// Values 1 to 3 mean good, average and poor, and 4 means no criteria. The
 				// individual Tx rows (i 5 to 8) always get 4 because the criteria arrays only
 				// reach index 4.
-				int performance = 4; // Unknown Criteria
+				int performance = (int)UsageCriteria.NotApplicable;
 				if (i >= 1 && i <= 4) {
-					performance = 3; // Poor Performance
+					performance = (int)UsageCriteria.Poor;
 					// Thresholds are percentages of the day; good is checked last, so it wins when
 					// both are met. If good is set below average, a usage that meets only good is
 					// still rated good.
-					if (percentage >= criteriaAverage[i]) performance = 2; // Average
-					if (percentage >= criteriaGood[i]) performance = 1; // Good
+					if (percentage >= criteriaAverage[i]) performance = (int)UsageCriteria.Average;
+					if (percentage >= criteriaGood[i]) performance = (int)UsageCriteria.Good;
 				}
 				row0["Criteria"] = performance;
 

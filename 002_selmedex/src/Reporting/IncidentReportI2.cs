@@ -891,22 +891,22 @@ namespace Selmedex.Reporting
                 var percentage = ( float )modeCounts[ i ] / ( float )numDataSets * 100f;
                 row[ "Percentage" ] = percentage.ToString( "0" );
 
-                var criteria = 4; //4 = poor
+                var criteria = (int)UsageCriteria.NotApplicable;
                 // Only indices 1 to 4 (Power, Radio, Auto, Transmitter Sum) are rated against the
                 // thresholds. Every detail row keeps criteria 4.
                 if ( i >= 1 && i <= 4) 
                 {
-                    criteria = 3; //3 = bad
+                    criteria = (int)UsageCriteria.Poor;
                     // The checks are ordered from lower to higher threshold, so a percentage that
                     // meets the good threshold ends up at 1. For example, with average 40 and good
                     // 60, a value of 50 gives 2 and a value of 65 gives 1.
                     if( percentage >= criteriaAverage[i] )
                     {
-                        criteria = 2; //2 = ok
+                        criteria = (int)UsageCriteria.Average;
                     }
                     if( percentage >= criteriaGood[i] )
                     {
-                        criteria= 1; //1 = good
+                        criteria= (int)UsageCriteria.Good;
                     }
                 }
                 row[ "Criteria" ] = criteria;

@@ -387,22 +387,22 @@ namespace Selmedex.Reporting
 
                 row["Percentage"] = percentage.ToString("0");
 
-                int criteria = 4;
+                int criteria = (int)UsageCriteria.NotApplicable;
 
                 if (i >= 1 && i <= 4)
                 {
-                    criteria = 3;
+                    criteria = (int)UsageCriteria.Poor;
                     // Scores the unrounded float, so 59.6% is displayed as "60" but falls short of
                     // a Good threshold of 60.
                     if (percentage >= criteriaAverage[i])
                     {
-                        criteria = 2;
+                        criteria = (int)UsageCriteria.Average;
                     }
                     // Checked after Average so that it overrides it. With Average 30 and Good 60,
                     // 45% scores 2 and 65% scores 1.
                     if ((percentage >= criteriaGood[i]))
                     {
-                        criteria = 1;
+                        criteria = (int)UsageCriteria.Good;
                     }
                 }
 

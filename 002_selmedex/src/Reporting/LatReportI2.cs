@@ -270,20 +270,20 @@ namespace Selmedex.Reporting
                 float percentage = (float)(100.0f * ((float)data[c] / (float)modeTotal));
                 row["Percentage"] = percentage.ToString("0");
 
-                int statistic = 4; //number above average, assume None
+                int statistic = (int)UsageCriteria.NotApplicable;
                 if (c >= 1 && c <= 4)
                 {
-                    statistic = 3; //number pass, assume Poor
+                    statistic = (int)UsageCriteria.Poor;
                     // Average is checked first, so a percentage that also meets Good ends at 1.
                     // For example, 45 against Average 30 and Good 40 gives 1.
                     if (percentage >= criteriaAverage[c])
                     {
-                        statistic = 2; //pass, assume Average
+                        statistic = (int)UsageCriteria.Average;
                     }
 
                     if (percentage >= criteriaGood[c])
                     {
-                        statistic = 1; //pass
+                        statistic = (int)UsageCriteria.Good;
                     }
 
                 }
