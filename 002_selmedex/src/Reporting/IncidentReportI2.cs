@@ -7,6 +7,7 @@ using CalbeRel.Locators.I2.Csv;
 using Selmedex.Enumerations;
 using selmedex.StringTables;
 using Mode = CalbeRel.Locators.I2.Csv.Enumerations.DetectionMode;
+using Frequency = CalbeRel.Locators.I2.Csv.Enumerations.DetectionFrequency;
 
 namespace Selmedex.Reporting
 {
@@ -263,22 +264,22 @@ namespace Selmedex.Reporting
                             // Transmitter frequency codes 3 to 7 map to timeline modes 9 down to
                             // 5. The order is reversed against the code, so the highest frequency
                             // code gets the lowest timeline number.
-                            case 4: // Transmitter signal id
+                            case (byte)Mode.TX_MANUAL:
                                 switch( detectionFreq )
                                 {
-                                    case 3:
+                                    case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                         timelineEntries[index].Mode = 9; // TX 512Hz
                                         break;
-                                    case 4:
+                                    case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                         timelineEntries[index].Mode = 8; // Tx 640Hz
                                         break;
-                                    case 5:
+                                    case (int)Frequency.EIGHT_KILOHERTZ:
                                         timelineEntries[index].Mode = 7; // Tx 8k
                                         break;
-                                    case 6:
+                                    case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                         timelineEntries[index].Mode = 6; // Tx 33k
                                         break;
-                                    case 7:
+                                    case (int)Frequency.ONE_THREE_ONE_KILOHERTZ:
                                         timelineEntries[index].Mode = 5; // Tx 131k
                                         break;
                                     default:
@@ -288,19 +289,19 @@ namespace Selmedex.Reporting
                                 break;
                             // Sonde frequency codes 3 to 6 map to timeline modes 13 down to 10.
                             // Any other code falls back to 0.
-                            case 5: // Sonde id
+                            case (byte)Mode.SONDE:
                                 switch( detectionFreq )
                                 {
-                                    case 3: // Frequency 512Hz
+                                    case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                         timelineEntries[index].Mode = 13; // Sonde TX 512Hz
                                         break;
-                                    case 4: // Frequency 640Hz
+                                    case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                         timelineEntries[index].Mode = 12; // Sonde Tx 640Hz
                                         break;
-                                    case 5: // Frequency 8k
+                                    case (int)Frequency.EIGHT_KILOHERTZ:
                                         timelineEntries[index].Mode = 11; // Sonde Tx 8k
                                         break;
-                                    case 6: // Frequency 33k
+                                    case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                         timelineEntries[index].Mode = 10; // Sonde Tx 33k
                                         break;
                                     default:
@@ -689,24 +690,24 @@ namespace Selmedex.Reporting
                         break;
                     case (int)Mode.TX_MANUAL:
                         dayUseModeCounts[ "tx" ]++;
-                        var freq = ( int )int.Parse( row[ "DetectionFrequency" ].ToString( ) );
+                        var freq = int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         // Frequency codes outside 3 to 7 still count toward "tx" but toward no
                         // frequency.
                         switch( freq )
                         {
-                            case 3:
+                            case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                 transmitterCounts[ "tx512" ]++;
                                 break;
-                            case 4:
+                            case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                 transmitterCounts[ "tx640" ]++;
                                 break;
-                            case 5:
+                            case (int)Frequency.EIGHT_KILOHERTZ:
                                 transmitterCounts[ "tx8k" ]++;
                                 break;
-                            case 6:
+                            case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                 transmitterCounts[ "tx33k" ]++;
                                 break;
-                            case 7:
+                            case (int)Frequency.ONE_THREE_ONE_KILOHERTZ:
                                 transmitterCounts[ "tx131k" ]++;
                                 break;
                         }
@@ -753,19 +754,19 @@ namespace Selmedex.Reporting
                             var freq = int.Parse( row["DetectionFrequency"].ToString( ) );
                             switch( freq )
                             {
-                                case 3:
+                                case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                     incidentPeriodModeCounts[ "Tx 512Hz" ]++;
                                     break;
-                                case 4:
+                                case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                     incidentPeriodModeCounts[ "Tx 640Hz" ]++;
                                     break;
-                                case 5:
+                                case (int)Frequency.EIGHT_KILOHERTZ:
                                     incidentPeriodModeCounts[ "Tx 8kHz" ]++;
                                     break;
-                                case 6:
+                                case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                     incidentPeriodModeCounts[ "Tx 33kHz" ]++;
                                     break;
-                                case 7:
+                                case (int)Frequency.ONE_THREE_ONE_KILOHERTZ:
                                     incidentPeriodModeCounts[ "Tx 131kHz" ]++;
                                     break;
                             }
@@ -774,16 +775,16 @@ namespace Selmedex.Reporting
                             var freq2 = int.Parse( row["DetectionFrequency"].ToString() );
                             switch( freq2 )
                             {
-                                case 3:
+                                case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                     incidentPeriodModeCounts[ "Sonde 512Hz" ]++;
                                     break;
-                                case 4:
+                                case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                     incidentPeriodModeCounts[ "Sonde 640Hz" ]++;
                                     break;
-                                case 5:
+                                case (int)Frequency.EIGHT_KILOHERTZ:
                                     incidentPeriodModeCounts[ "Sonde 8kHz" ]++;
                                     break;
-                                case 6:
+                                case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                     incidentPeriodModeCounts[ "Sonde 33kHz" ]++;
                                     break;
                             }
@@ -824,19 +825,19 @@ namespace Selmedex.Reporting
                         var freq = int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq )
                         {
-                            case 3:
+                            case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                 criteriaModeCounts[ "Tx 512Hz" ]++;
                                 break;
-                            case 4:
+                            case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                 criteriaModeCounts[ "Tx 640Hz" ]++;
                                 break;
-                            case 5:
+                            case (int)Frequency.EIGHT_KILOHERTZ:
                                 criteriaModeCounts[ "Tx 8kHz" ]++;
                                 break;
-                            case 6:
+                            case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                 criteriaModeCounts[ "Tx 33kHz" ]++;
                                 break;
-                            case 7:
+                            case (int)Frequency.ONE_THREE_ONE_KILOHERTZ:
                                 criteriaModeCounts[ "Tx 131kHz" ]++;
                                 break;
                         }
@@ -846,16 +847,16 @@ namespace Selmedex.Reporting
                         var freq2 = int.Parse( row[ "DetectionFrequency" ].ToString( ) );
                         switch( freq2 )
                         {
-                            case 3:
+                            case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                 criteriaModeCounts[ "Sonde 512Hz" ]++;
                                 break;
-                            case 4:
+                            case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                 criteriaModeCounts[ "Sonde 640Hz" ]++;
                                 break;
-                            case 5:
+                            case (int)Frequency.EIGHT_KILOHERTZ:
                                 criteriaModeCounts[ "Sonde 8kHz" ]++;
                                 break;
-                            case 6:
+                            case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                 criteriaModeCounts[ "Sonde 33kHz" ]++;
                                 break;
                         }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Selmedex.Enumerations;
+using Mode = CalbeRel.Locators.I2.Csv.Enumerations.DetectionMode;
+using Frequency = CalbeRel.Locators.I2.Csv.Enumerations.DetectionFrequency;
 
 namespace Selmedex.Reporting
 {
@@ -388,42 +390,42 @@ namespace Selmedex.Reporting
 
                 switch (int.Parse(row["DetectionMode"].ToString()))
                 {
-                    case 0:
+                    case (int)Mode.POWER:
                         modeCounts["power"]++;
                         break;
-                    case 1:
+                    case (int)Mode.RADIO:
                         modeCounts["radio"]++;
                         break;
-                    case 2:
+                    case (int)Mode.PASSIVE_AUTO:
                         modeCounts["auto"]++;
                         break;
-                    case 3:
+                    case (int)Mode.TX_AUTO:
                         modeCounts["tx"]++;
                         transmitterCounts["txauto"]++;
                         break;
-                    case 4:
+                    case (int)Mode.TX_MANUAL:
                         modeCounts["tx"]++;
                         frequency = int.Parse(row["DetectionFrequency"].ToString());
                         switch (frequency)
                         {
-                            case 3://512
+                            case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                 transmitterCounts["tx512"]++;
                                 break;
-                            case 4://640
+                            case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                 transmitterCounts["tx640"]++;
                                 break;
-                            case 5://8k
+                            case (int)Frequency.EIGHT_KILOHERTZ:
                                 transmitterCounts["tx8k"]++;
                                 break;
-                            case 6://33k
+                            case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                 transmitterCounts["tx33k"]++;
                                 break;
-                            case 7://131k
+                            case (int)Frequency.ONE_THREE_ONE_KILOHERTZ:
                                 transmitterCounts["tx131k"]++;
                                 break;
                         }
                         break;
-                    case 5:
+                    case (int)Mode.SONDE:
                         modeCounts["sonde"]++;
                         break;
                 }
@@ -594,56 +596,56 @@ namespace Selmedex.Reporting
 
                 switch (int.Parse(row["DetectionMode"].ToString()))
                 {
-                    case 0:
+                    case (int)Mode.POWER:
                         criteriaModeCounts["Power"]++;
                         break;
-                    case 1:
+                    case (int)Mode.RADIO:
                         criteriaModeCounts["Radio"]++;
                         break;
-                    case 2:
+                    case (int)Mode.PASSIVE_AUTO:
                         criteriaModeCounts["Auto"]++;
                         break;
-                    case 3:
+                    case (int)Mode.TX_AUTO:
                         criteriaModeCounts["Tx Auto"]++;
                         criteriaModeCounts["Transmitter Sum"]++;
                         break;
-                    case 4:
+                    case (int)Mode.TX_MANUAL:
                         criteriaModeCounts["Transmitter Sum"]++;
                         frequency = int.Parse(row["DetectionFrequency"].ToString());
                         switch (frequency)
                         {
-                            case 3://512
+                            case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                 criteriaModeCounts["Tx 512Hz"]++;
                                 break;
-                            case 4://640
+                            case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                 criteriaModeCounts["Tx 640Hz"]++;
                                 break;
-                            case 5://8k
+                            case (int)Frequency.EIGHT_KILOHERTZ:
                                 criteriaModeCounts["Tx 8kHz"]++;
                                 break;
-                            case 6://33k
+                            case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                 criteriaModeCounts["Tx 33kHz"]++;
                                 break;
-                            case 7://131k
+                            case (int)Frequency.ONE_THREE_ONE_KILOHERTZ:
                                 criteriaModeCounts["Tx 131kHz"]++;
                                 break;
                         }
                         break;
-                    case 5:
+                    case (int)Mode.SONDE:
                         criteriaModeCounts["Sonde Sum"]++;
                         frequency = int.Parse(row["DetectionFrequency"].ToString());
                         switch (frequency)
                         {
-                            case 3://512
+                            case (int)Frequency.FIVE_ONE_TWO_HERTZ:
                                 criteriaModeCounts["Sonde 512Hz"]++;
                                 break;
-                            case 4://640
+                            case (int)Frequency.SIX_FOUR_ZERO_HERTZ:
                                 criteriaModeCounts["Sonde 640Hz"]++;
                                 break;
-                            case 5://8k
+                            case (int)Frequency.EIGHT_KILOHERTZ:
                                 criteriaModeCounts["Sonde 8kHz"]++;
                                 break;
-                            case 6://33k
+                            case (int)Frequency.THIRTY_THREE_KILOHERTZ:
                                 criteriaModeCounts["Sonde 33kHz"]++;
                                 break;
                         }

@@ -1,5 +1,6 @@
 using CalbeRel.Locators;
 using CalbeRel.Locators.I2.Csv;
+using CalbeRel.Locators.I2.Csv.Enumerations;
 using System;
 using System.Data;
 
@@ -44,7 +45,7 @@ namespace Selmedex.Reporting
             string[] modeNames = { "Power", "Radio", "Auto", "Tx Auto", "Tx", "Sonde" };
             string[] frequencyNames = { "", "", "", "512Hz", "640Hz", "8kHz", "33kHz", "131kHz" };
 
-            if (detectionMode == 4 && detectionFrequency >= 3 && detectionFrequency <= 7)
+            if (detectionMode == (int)DetectionMode.TX_MANUAL && detectionFrequency >= (int)DetectionFrequency.FIVE_ONE_TWO_HERTZ && detectionFrequency <= (int)DetectionFrequency.ONE_THREE_ONE_KILOHERTZ)
                 return frequencyNames[detectionFrequency];
             if (detectionMode >= 0 && detectionMode <= 5)
                 return modeNames[detectionMode];
