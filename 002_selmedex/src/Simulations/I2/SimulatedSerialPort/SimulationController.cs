@@ -205,19 +205,19 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
             // 0x0003 Data(DATA)
             // 0x0004 Acknowledgment(ACK)
             // 0x0005 Error(ERROR)
-            if (operationCode == 0x0002)
+            if (operationCode == (UInt16)FileTransferOpCode.WRITEREQUEST)
             {
                 // WRITE REQUEST
                 this.CreateAcknowledgement(0);
             }
-            else if (operationCode == 0x0003)
+            else if (operationCode == (UInt16)FileTransferOpCode.DATA)
             {
                 // WRITE DATA
                 UInt16 writeDataPayload = BitConverter.ToUInt16(bytes, 4);
                 // Send back
                 this.CreateAcknowledgement(writeDataPayload);
             }
-            else if (operationCode == 0x0006)
+            else if (operationCode == (UInt16)FileTransferOpCode.EXIT)
             {
                 // WRITE END
                 this.CreateAcknowledgement(0);
@@ -232,7 +232,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort
         private void CreateAcknowledgement(UInt16 payload)
         {
             byte[] pkg = new byte[6];
-            UInt16 ack = 0x0004;
+            UInt16 ack = (UInt16)FileTransferOpCode.ACKNOWLEDGEMENT;
             UInt16 pl = 0x0002;
             BitConverter.GetBytes(ack).CopyTo(pkg, 0);
             BitConverter.GetBytes(pl).CopyTo(pkg, 2);
