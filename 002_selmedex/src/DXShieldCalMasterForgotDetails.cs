@@ -22,7 +22,7 @@ namespace Selmedex
         /// A status code outside 2xx throws. The caller logs the error and ResponseMessage stays
         /// null.
         /// </summary>
-        public async Task<HttpResponseMessage> ValidateUserAsync(ForgotDetailsModel model)
+        public async Task<HttpResponseMessage> SendForgotDetailsAsync(ForgotDetailsModel model)
         {
             HttpResponseMessage response = await client.PostAsJsonAsync("/Account/ForgotDetailsExternal", model);
             response.EnsureSuccessStatusCode();
@@ -51,7 +51,7 @@ namespace Selmedex
 
 
                 // Send request to server - Calibration Master api may then send email via the mail server
-                responseMessage = await ValidateUserAsync(model);
+                responseMessage = await SendForgotDetailsAsync(model);
                 // ResponseMessage is polled for the response
             }
             catch (Exception e)

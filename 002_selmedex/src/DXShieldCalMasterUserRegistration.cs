@@ -25,7 +25,7 @@ namespace Selmedex
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
-        public async Task<HttpResponseMessage> ValidateUserAsync(EndUserRegistrationModel model)
+        public async Task<HttpResponseMessage> RegisterUserAsync(EndUserRegistrationModel model)
         {
             // A status code outside 2xx throws HttpRequestException. RunAsync catches it and
             // leaves ResponseMessage null.
@@ -74,7 +74,7 @@ namespace Selmedex
 
 
                 // Send request to server - Calibration Master api may then send email via the mail server
-                responseMessage = await ValidateUserAsync(model);
+                responseMessage = await RegisterUserAsync(model);
                 // ResponseMessage is polled for the response
             }
             catch (Exception e)
