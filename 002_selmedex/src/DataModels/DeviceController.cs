@@ -463,9 +463,9 @@ namespace Selmedex.DataModels {
 
             // The same index is passed to both models, so T2 devices carry on numbering from where
             // the I2 devices stopped.
-            int unusedIndex = 0;
-            I2DataModel.FindUsbDevices(ref devices, i2Ports, ref unusedIndex);
-            T2DataModel.FindUsbDevices(ref devices, t2Ports, ref unusedIndex);
+            int nextUsbId = 0;
+            I2DataModel.FindUsbDevices(ref devices, i2Ports, ref nextUsbId);
+            T2DataModel.FindUsbDevices(ref devices, t2Ports, ref nextUsbId);
         }
 
         /// <summary>

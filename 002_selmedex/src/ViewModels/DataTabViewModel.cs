@@ -408,7 +408,6 @@ namespace Selmedex.ViewModels
                     foreach (DataRow row in table.Rows)
                     {
                         LogContentTableEntry logContentEntry = new LogContentTableEntry();
-                        DateTime filteredDate;
                         DepthStatus depthStatus;
                         GPSStatus gpsStatus;
 
@@ -420,11 +419,10 @@ namespace Selmedex.ViewModels
                         // shown time matches the full-pattern text.
                         tempDate = DateTime.ParseExact(tempDate.ToString("F", culture), "F", culture);
 
-                        filteredDate = tempDate;
                         depthStatus = (DepthStatus)int.Parse(row["DepthStatus"].ToString());
                         gpsStatus = (GPSStatus)int.Parse(row["Status"].ToString());
 
-                        logContentEntry.DateI2 = filteredDate.ToString(culture);
+                        logContentEntry.DateI2 = tempDate.ToString(culture);
                         logContentEntry.CalDueDateI2 = calDueDate.ToString("d", culture);
 
                         //Set HealthCheck Status. HealthCheck is bugged to represent FaultCode value if a

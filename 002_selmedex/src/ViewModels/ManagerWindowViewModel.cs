@@ -288,11 +288,8 @@ namespace Selmedex.ViewModels
 		private string CreateManagerUploadString(CalbeRel.Locators.I2.Csv.SessionID session,
 																						List<CalbeRel.Locators.I2.Csv.LogEntry> logEntries)
 		{
-			string ret = string.Empty;
 			CalbeRel.Locators.I2.Csv.CsvManager csvManager = new CalbeRel.Locators.I2.Csv.CsvManager();
-			ret = csvManager.CreateCsvString(session, logEntries);
-
-			return ret;
+			return csvManager.CreateCsvString(session, logEntries);
 		}
 
 	}
