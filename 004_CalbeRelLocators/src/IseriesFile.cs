@@ -58,19 +58,15 @@ namespace CalbeRel.Locators
 
         /// <summary>
         /// Writes the log in the layout that ExtractLogFileData reads back: ten header rows, one
-        /// column-title row, then one row per reading. Fields are joined with sep, while the
-        /// leading "sep=" row announces the current culture's list separator.
+        /// column-title row, then one row per reading. Fields are joined with sep, which the
+        /// leading "sep=" row announces. Depth and coordinates use the invariant '.' decimal mark.
         /// </summary>
         public bool writeCsvFile(string filename, string sep = ",")
         {
             StreamWriter sw = new StreamWriter(filename);
 
-            // This separator goes only into the "sep=" row. The header and data fields use the sep
-            // argument.
-            string usedSep = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
-
             // Tell Excel to use our separator char
-            sw.WriteLine("sep=" + usedSep);
+            sw.WriteLine("sep=" + sep);
 
             sw.WriteLine("Transferred By" + sep + transferredBy);
             sw.WriteLine("Transfer Date" + sep + dateToUkDateString(transferDateTime, false) + sep + "Transfer Time" + sep + transferDateTime.ToString("HH:mm:ss"));
@@ -108,7 +104,7 @@ namespace CalbeRel.Locators
                 // With no depth the cell reads "---". On reading back this fails double.Parse and
                 // becomes null again.
                 if (ifl.depth.HasValue)
-                    sw.Write(ifl.depth + sep);
+                    sw.Write(ifl.depth.Value.ToString(CultureInfo.InvariantCulture) + sep);
                 else
                     sw.Write("---" + sep);
 
@@ -237,13 +233,12 @@ namespace CalbeRel.Locators
         }
 
         /// <summary>
-        /// In-memory copy of the writeCsvFile layout, always joined with ','. Only the "sep=" row
-        /// follows the current culture.
+        /// In-memory copy of the writeCsvFile layout, always joined with ','.
         /// </summary>
         public string getCsvFileString()
         {
             string sOut = "";
-            sOut += addNewLine("sep=" + CultureInfo.CurrentCulture.TextInfo.ListSeparator);
+            sOut += addNewLine("sep=,");
             sOut += addNewLine("Transferred By," + transferredBy);
             sOut += addNewLine("Transfer Date," + dateToUkDateString(transferDateTime, false) + ",Transfer Time," + transferDateTime.ToString("HH:mm:ss"));
             sOut += addNewLine("RTC Date," + dateToUkDateString(rtcDateTime, true) + ",RTC Time," + rtcDateTime.ToString("HH:mm"));
@@ -269,7 +264,7 @@ namespace CalbeRel.Locators
                 sOut += ifl.lineOrSonde + ",";
                 if (ifl.depth.HasValue)
                 {
-                    sOut += ifl.depth + ",";
+                    sOut += ifl.depth.Value.ToString(CultureInfo.InvariantCulture) + ",";
                 }
                 else
                 {
@@ -503,8 +498,7 @@ namespace CalbeRel.Locators
             {
                 try
                 {
-                    ExtractLogFileData(iSeriesFileContents);
-                    rval = true;
+                    rval = ExtractLogFileData(iSeriesFileContents);
                 }
                 catch (Exception ex)
                 {
@@ -513,7 +507,7 @@ namespace CalbeRel.Locators
                 }
             }
 
-            return true;
+            return rval;
         }
 
         /// <summary>
@@ -531,8 +525,7 @@ namespace CalbeRel.Locators
             {
                 try
                 {
-                    ExtractLogFileDataUsingCulture(iSeriesFileContents,culture);
-                    rval = true;
+                    rval = ExtractLogFileDataUsingCulture(iSeriesFileContents,culture);
                 }
                 catch (Exception ex)
                 {
@@ -541,7 +534,7 @@ namespace CalbeRel.Locators
                 }
             }
 
-            return true;
+            return rval;
         }
 
         /// <summary>
@@ -724,7 +717,7 @@ namespace CalbeRel.Locators
                             {
                                 // An unparsable depth, such as the "---" the writers emit, becomes
                                 // null instead of failing the row.
-                                logLine.depth = double.Parse(splitLine[10]);
+                                logLine.depth = double.Parse(splitLine[10], CultureInfo.InvariantCulture);
                             }
                             catch
                             {
@@ -740,8 +733,8 @@ namespace CalbeRel.Locators
                             {
                                 try
                                 {
-                                    logLine.latitude = LocatorFunctions.nmeaTodegrees(double.Parse(splitLine[11]));
-                                    logLine.longitude = LocatorFunctions.nmeaTodegrees(double.Parse(splitLine[12]));
+                                    logLine.latitude = LocatorFunctions.nmeaTodegrees(double.Parse(splitLine[11], CultureInfo.InvariantCulture));
+                                    logLine.longitude = LocatorFunctions.nmeaTodegrees(double.Parse(splitLine[12], CultureInfo.InvariantCulture));
 
                                 }
                                 catch

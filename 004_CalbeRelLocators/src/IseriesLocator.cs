@@ -1794,13 +1794,15 @@ namespace CalbeRel.Locators
                     }
                     catch
                     {
+                        // A file that could not be saved is counted but not reported as received.
+                        filename = null;
                     }
 
                     // Update file counter
                     filesCount++;
 
                     // Tell the world...
-                    if (ReceivedFileEventHandler != null)
+                    if (ReceivedFileEventHandler != null && filename != null)
                     {
                         ReceivedFileEventHandler(filename);
                     }

@@ -222,6 +222,57 @@ namespace Tests.Locators
         }
 
         [TestMethod]
+        public void LegacyCsvFilesReadBackUnderACommaDecimalCulture()
+        {
+            CultureInfo previous = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Connect();
+                locator.ImportLegacyCSV = true;
+                EnterDownloadMode();
+                locator.getRangeOfFiles(1, 1);
+                Pump(() => files.Count == 1);
+
+                StringAssert.StartsWith(File.ReadAllText(files[0]), "sep=," + Environment.NewLine);
+                IseriesFile file = new IseriesFile();
+                Assert.IsTrue(file.readCsvFile(files[0]));
+                IseriesLogLine logged = device.Files[0].Lines[0];
+                Assert.AreEqual(LocatorFunctions.nmeaTodegrees(logged.Latitude.Value), file.lines[0].latitude.Value, 1e-7);
+                Assert.AreEqual(LocatorFunctions.nmeaTodegrees(logged.Longitude.Value), file.lines[0].longitude.Value, 1e-7);
+
+                file.lines[0].depth = 1.5;
+                string copy = Path.Combine(folder, "copy.CSV");
+                file.writeCsvFile(copy);
+                IseriesFile reread = new IseriesFile();
+                Assert.IsTrue(reread.readCsvFile(copy));
+                Assert.AreEqual(1.5, reread.lines[0].depth);
+                Assert.AreEqual(file.lines[0].latitude.Value, reread.lines[0].latitude.Value, 1e-7);
+
+                Assert.IsFalse(new IseriesFile().readCsvFile(Path.Combine(folder, "missing.CSV")));
+                Assert.IsFalse(new IseriesFile().readCsvFileUsingCulture(Path.Combine(folder, "missing.CSV"), culture));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = previous;
+            }
+        }
+
+        [TestMethod]
+        public void AFileThatCannotBeSavedIsNotReportedAsReceived()
+        {
+            Connect();
+            EnterDownloadMode();
+            Directory.CreateDirectory(Path.Combine(folder, "591556", "sn591556_f002_150309.CSV"));
+
+            locator.getRangeOfFiles(2, 3);
+            Pump(() => progress.Any(p => p.Item1 >= 100));
+
+            Assert.AreEqual(1, files.Count);
+            StringAssert.Contains(files[0], "sn591556_f003_");
+        }
+
+        [TestMethod]
         public void AFinishedDownloadLeavesDownloadModeReadyForTheNextDownloadAndADateSearch()
         {
             Connect();
