@@ -9,6 +9,7 @@ using CalbeRel.Locators.I2;
 using CalbeRel.Locators.I2.Csv;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Newtonsoft.Json.Linq;
+using Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging;
 using Setting = CalbeRel.Transmitters.Setting;
 
 namespace Tests.LocatorsI2
@@ -148,6 +149,24 @@ namespace Tests.LocatorsI2
 
             sim.Locator.getLogSessions(new DateTime(2018, 1, 1), new DateTime(2018, 3, 1));
             Assert.AreEqual(18, sim.Next(MessageTracker.MessageType.Request_Log_Sessions).data);
+        }
+
+        [TestMethod]
+        public void OpeningALogLeavesTheSessionQueryWhereItWas()
+        {
+            SimulatedLocator sim = new SimulatedLocator();
+            LoggingSession later = new LoggingSession();
+            later.SessionID.SessionDateAndTime = Selmedex.Simulations.I2.SimulatedSerialPort.UnixTime.Instance.ConvertTo(new DateTime(2018, 2, 1));
+            sim.Model.Logging.Sessions.Add(later);
+
+            sim.Locator.getLogSessions(new DateTime(2018, 1, 1), new DateTime(2018, 3, 1));
+            Assert.AreEqual(0, sim.Next(MessageTracker.MessageType.Request_Log_Sessions).data);
+            sim.Locator.openQueryForSession(later.SessionName);
+            Assert.AreEqual(0, (int)JObject.Parse((string)sim.Next(MessageTracker.MessageType.Request_Open_Log_Session).data)["ErrorNumber"]);
+            sim.Locator.getNextLogSession();
+            JObject session = JObject.Parse((string)sim.Next(MessageTracker.MessageType.Request_Next_Log_Session).data);
+            Assert.AreEqual(0, (int)session["ErrorNumber"]);
+            Assert.AreEqual(later.SessionName, ((JObject)session["Data"]).Properties().Single().Name);
         }
 
         [TestMethod]

@@ -28,6 +28,9 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
 
         private FileNameTime converter = new FileNameTime();
         private bool headerSent = false;
+        // The session opened by OpenLogsBySession, an index into Sessions; SessionIndex belongs to
+        // the date-range query.
+        private int logSessionIndex = -1;
         // Bytes per log row as the locator sends them; a LogEntry fills the first 52.
         private const int LogRowLength = 56;
 
@@ -90,20 +93,18 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
             string response = "62509," + messageID + ",001,001,";
             if (SessionsQueryOpened)
             {
-                // SessionIndex indexes Sessions here, but GetNextSession advances it over
-                // SessionsInQueryRange.
-                if (this.SessionIndex < 0 || this.SessionIndex >= this.Sessions.Count)
+                if (this.logSessionIndex < 0 || this.logSessionIndex >= this.Sessions.Count)
                 {
                     response += "002,";
                 }
                 else if (!headerSent)
                 {
                     headerSent = true;
-                    response += "000,{\"Mod\":\"Log\",\"NextLogEntry\":\"LogHdr\",\"Data\":\"" + this.Sessions[SessionIndex].SessionName + "\"}";
+                    response += "000,{\"Mod\":\"Log\",\"NextLogEntry\":\"LogHdr\",\"Data\":\"" + this.Sessions[logSessionIndex].SessionName + "\"}";
                 }
                 else
                 {
-                    string logsEntryBase64 = this.Sessions[SessionIndex].GetNextLogEntry();
+                    string logsEntryBase64 = this.Sessions[logSessionIndex].GetNextLogEntry();
                     if (logsEntryBase64 != string.Empty)
                     {
                         byte[] row = new byte[LogRowLength];
@@ -140,7 +141,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
                 if (Sessions[i].SessionName == id)
                 {
                     sessionFound = true;
-                    this.SessionIndex = i;
+                    this.logSessionIndex = i;
                 }
             }
             response = "62509," + messageID + ",001,001,";
@@ -149,7 +150,7 @@ namespace Selmedex.Simulations.I2.SimulatedSerialPort.DataModels.Logging
                 response += "000,";
                 this.SessionsQueryOpened = true;
                 this.headerSent = false;
-                this.Sessions[SessionIndex].LogEntryIndex = 0;
+                this.Sessions[logSessionIndex].LogEntryIndex = 0;
             }
             else
             {
