@@ -234,6 +234,11 @@ namespace Tests.Reports
             // both power logs (07:00 UTC, 08:00 local) fall within a minute of 08:00:02.
             Assert.AreEqual(TimeSpan.FromSeconds(2), report.Tables["tablePie02"].Select("Name = 'Power'").Single()["Period"]);
             Assert.AreEqual(2, report.Tables["tableTimeline"].Select("Mode = 1 AND Time < 0").Length);
+            // A second report from the same instance counts the day afresh.
+            DataSet again = new IncidentReportDataSet();
+            again.ReadXml(CreateReport(i2.CreateReport));
+            CollectionAssert.AreEqual(report.Tables["tableModeStatistics"].Rows.Cast<DataRow>().Select(r => r["Duration"]).ToArray(),
+                again.Tables["tableModeStatistics"].Rows.Cast<DataRow>().Select(r => r["Duration"]).ToArray());
         }
 
         [TestMethod]

@@ -188,6 +188,7 @@ namespace Selmedex.Reporting
             // The loop skips index 0, so criteriaNames[1..4] line up with the criteria arrays.
             GenerateCriteriaTable( ds, criteriaNames, criteriaGood, criteriaAverage );
             // Unlike the incident-period counts, these counts cover the whole incident day.
+            ResetCriteriaModeCounts();
             GenerateCriteriaTableModeCounts( masterActivityLog );
             CreateModeStatisticsTable( ds, modeTextNames, criteriaGood, criteriaAverage );
 
