@@ -11,8 +11,9 @@ namespace Selmedex.Commands
         { }
 
         /// <summary>
-        /// The parameter is the menu item name; unknown names are ignored. UserGuide.pdf is
-        /// resolved against the working directory.
+        /// The parameter is the menu item name; a manual's name opens its PDF from
+        /// HelpFileDictionary, and unknown names are ignored. UserGuide.pdf is resolved against
+        /// the working directory.
         /// </summary>
         public override void Execute(object parameter)
         {
@@ -25,6 +26,10 @@ namespace Selmedex.Commands
             else if (buttonName == "menuitemUserGuide")
             {
                 Process.Start("UserGuide.pdf");
+            }
+            else if (Model.HelpFileDictionary.ContainsKey(buttonName))
+            {
+                Process.Start(Model.HelpFileDictionary[buttonName]);
             }
         }
 

@@ -3296,8 +3296,10 @@ namespace Selmedex.ViewModels
         public void PopulateHelpMenu()
         {
             string[] helpFiles = new string[0];
-            // Clears the dictionary first, so only the manuals for the current language remain.
+            // Clears the dictionary and the menu first, so only the manuals for the current language
+            // remain.
             this.HelpFileDictionary.Clear();
+            this.HelpItems.Clear();
             try
             {
                 string path = "Help\\" + Thread.CurrentThread.CurrentUICulture.Name;
@@ -3341,9 +3343,7 @@ namespace Selmedex.ViewModels
                 ErrorLogger.Log("populateHelpMenu", ErrorLogger.LogType.Exception, e.Message);
             }
 
-            // After this clear, HelpItems holds only the About and UserGuide entries. The PDF
-            // paths stay reachable through HelpFileDictionary by their item names.
-            this.HelpItems.Clear();
+            // The About and UserGuide entries follow the manuals.
             this.AddHelpMenuItem("menuitemAbout", this.About);
             this.AddHelpMenuItem("menuitemUserGuide", this.UserGuide);
         }
