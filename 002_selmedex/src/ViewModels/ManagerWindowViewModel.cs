@@ -244,9 +244,13 @@ namespace Selmedex.ViewModels
 						
 						// ASCII encoding replaces any character outside 7-bit ASCII with '?'.
 						fileBytes = Encoding.ASCII.GetBytes(fileContent);
-						// The response is not checked, so a rejected import still counts toward
-						// progress and completion.
+						// A rejected import stops the batch through the catch below, which shows
+						// the service's status code.
 						importResponse = webApi.ImportSafetyLog(activityFilename, fileBytes, SelectedEmployee.ObjectID);
+						if (importResponse.StatusLevel == ApiStatusLevel.Error)
+						{
+							throw new Exception(activityFilename + ": " + importResponse.StatusCode);
+						}
 
 						// Integer percentage. For example, with 3 files the values are 33, 66 and
 						// 100.
