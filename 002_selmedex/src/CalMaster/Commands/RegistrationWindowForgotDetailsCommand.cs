@@ -13,8 +13,8 @@ namespace Selmedex.CalMaster.Commands
 		}
 
 		/// <summary>
-		/// Despite its name this sends the same registration request as the register command, but
-		/// leaves the window open.
+		/// Sends the forgot-details request for the entered e-mail address and leaves the window
+		/// open.
 		/// </summary>
 		public override async void Execute(object parameter)
 		{
@@ -29,20 +29,19 @@ namespace Selmedex.CalMaster.Commands
 			// shown instead.
 			if (passwordBox.Password == confirmPasswordBox.Password)
 			{
-				DXShieldCalMasterUserRegistration validator = new DXShieldCalMasterUserRegistration();
-				await validator.RunAsync(Model.EmailAddress, Model.FirstName, Model.LastName, Model.UserName, Model.Company, Model.AddressLine1, Model.AddressLine2, Model.AddressLine3, Model.Country, passwordBox.Password);
+				DXShieldCalMasterForgotDetails forgotDetailsRequest = new DXShieldCalMasterForgotDetails();
+				await forgotDetailsRequest.RunAsync(Model.EmailAddress);
 
 				// Success needs a response with status 200; a null response or any other status
 				// counts as failure.
-				if ((validator.ResponseMessage != null) && (validator.ResponseMessage.StatusCode == System.Net.HttpStatusCode.OK))
+				if ((forgotDetailsRequest.ResponseMessage != null) && (forgotDetailsRequest.ResponseMessage.StatusCode == System.Net.HttpStatusCode.OK))
 				{
-					Model.Message = "Registration Successful." + System.Environment.NewLine +
-						"You will receive an e-mail shortly asking you to confirm registration." + System.Environment.NewLine +
-						"Please click on the link provided to activate your account.";
+					Model.Message = "A link has been sent to your email address." + System.Environment.NewLine +
+						"Please click on this link to change your password.";
 				}
 				else
 				{
-					Model.Message = "Registration failed - Please try again.";
+					Model.Message = "Could not find your details - Please try again.";
 				}
 			}
 			else
