@@ -1932,8 +1932,8 @@ namespace Selmedex.DataModels
         private void GetLocatorInformation()
         {
             string locInfoString = GetSettingsValue("LocInfo", InventoryChunk);
-            // LocInfo is a JSON object with company and user details. A missing key makes the
-            // indexers below throw KeyNotFoundException.
+            // LocInfo is a JSON object with company and user details. An empty LocInfo or one
+            // missing a key leaves the inventory values as they were.
             Dictionary<string, JToken> jsonContent = JsonConvert.DeserializeObject<Dictionary<string, JToken>>(locInfoString);
 
             if (LocatorInformationValid(jsonContent))
@@ -1951,11 +1951,12 @@ namespace Selmedex.DataModels
 
         private bool LocatorInformationValid(Dictionary<string, JToken> jsonContent)
         {
-            return jsonContent["CoName"].ToString() != null &&
-                   jsonContent["UsName"].ToString() != null &&
-                   jsonContent["CoPhone"].ToString() != null &&
-                   jsonContent["CoMail"].ToString() != null &&
-                   jsonContent["CoHlpURL"].ToString() != null;
+            return jsonContent != null &&
+                   jsonContent.ContainsKey("CoName") &&
+                   jsonContent.ContainsKey("UsName") &&
+                   jsonContent.ContainsKey("CoPhone") &&
+                   jsonContent.ContainsKey("CoMail") &&
+                   jsonContent.ContainsKey("CoHlpURL");
         }
 
         /// <summary>
