@@ -13,6 +13,11 @@ namespace Selmedex.BluetoothFormatEditor
         /// </summary>
         CombinedViewModel viewModel;
 
+        /// <summary>
+        /// Set while the list selection is being put back after Cancel.
+        /// </summary>
+        bool revertingSelection;
+
         public CustomBluetoothMessageEditor(CombinedViewModel viewModel)
         {
             this.viewModel = viewModel;
@@ -151,7 +156,11 @@ namespace Selmedex.BluetoothFormatEditor
             viewModel.CustomBluetoothFormatEditorVM.CustomFieldList.Separator = textSeparator.Text;
 
             // saves file
-            CustomBluetooth.WriteCustomCsvFormat(formatName, viewModel.CustomBluetoothFormatEditorVM.CustomFieldList);
+            if (CustomBluetooth.WriteCustomCsvFormat(formatName, viewModel.CustomBluetoothFormatEditorVM.CustomFieldList) != CustomBluetooth.Result.Ok)
+            {
+                MessageBox.Show(selmedex.StringTables.UiStrings.ErrorWriting, selmedex.StringTables.UiStrings.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             viewModel.CustomBluetoothFormatEditorVM.FormatNeedsSaving = false;
         }
 
@@ -162,7 +171,7 @@ namespace Selmedex.BluetoothFormatEditor
             if (viewModel.CustomBluetoothFormatEditorVM.FormatNeedsSaving)
             {
                 // just refresh
-                if (e.RemovedItems.Count != 0 && e.RemovedItems[0] == lbCustomFormatList.SelectedValue)
+                if (revertingSelection || (e.RemovedItems.Count != 0 && e.RemovedItems[0] == lbCustomFormatList.SelectedValue))
                 {
                     return;
 
@@ -176,8 +185,10 @@ namespace Selmedex.BluetoothFormatEditor
                     if (SavePrompt == MessageBoxResult.Cancel)
                     {
                         // Cancel puts the previous format back as the selection; this raises the
-                        // handler again, which returns early on the same item.
+                        // handler again, which returns early while revertingSelection is set.
+                        revertingSelection = true;
                         lbCustomFormatList.SelectedValue = e.RemovedItems[0];
+                        revertingSelection = false;
                         return;
                     }
 

@@ -10,6 +10,11 @@ namespace Selmedex.ShieldEditor
     {
         private CombinedViewModel viewModel = null;
 
+        /// <summary>
+        /// Set while the list selection is being put back after Cancel.
+        /// </summary>
+        private bool revertingSelection;
+
         public CustomShieldEditor(CombinedViewModel viewModel)
         {
             this.viewModel = viewModel;
@@ -126,7 +131,11 @@ namespace Selmedex.ShieldEditor
             // Before writing, the separator is taken from the text box, because the box is not
             // written back anywhere else.
             this.viewModel.CustomShieldEditorVM.CustomFieldList.Separator = this.textSeparator.Text;
-            CustomShield.WriteCustomCsvFormat(formatName, this.viewModel.CustomShieldEditorVM.CustomFieldList);
+            if (CustomShield.WriteCustomCsvFormat(formatName, this.viewModel.CustomShieldEditorVM.CustomFieldList) != CustomShield.Result.Ok)
+            {
+                MessageBox.Show(UiStrings.ErrorWriting, UiStrings.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             this.viewModel.CustomShieldEditorVM.FormatNeedsSaving = false;
         }
 
@@ -134,11 +143,11 @@ namespace Selmedex.ShieldEditor
         {
             if (this.viewModel.CustomShieldEditorVM.FormatNeedsSaving)
             {
-                // Resetting the selection on Cancel raises this handler again, with the old item
-                // both removed and selected. Returning here stops the prompt from repeating.
+                // Resetting the selection on Cancel raises this handler again, with the new item
+                // removed and the old one selected. Returning here stops the prompt from repeating.
                 if (e.RemovedItems.Count != 0)
                 {
-                    if (e.RemovedItems[0] == this.lbCustomFormatList.SelectedValue)
+                    if (this.revertingSelection || e.RemovedItems[0] == this.lbCustomFormatList.SelectedValue)
                     {
                         return;
                     }
@@ -153,7 +162,9 @@ namespace Selmedex.ShieldEditor
                         {
                             // Cancel restores the previous format and skips loading, so the
                             // unsaved edits stay on screen.
+                            this.revertingSelection = true;
                             this.lbCustomFormatList.SelectedValue = e.RemovedItems[0];
+                            this.revertingSelection = false;
                             return;
                         }
                         if (saveResult == MessageBoxResult.No)
