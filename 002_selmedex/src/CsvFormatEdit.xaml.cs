@@ -149,11 +149,15 @@ namespace Selmedex
 
         /// <summary>
         /// Writes the view model's current field list under the given name and clears the unsaved
-        /// flag.
+        /// flag; a failed write is shown and leaves the flag set.
         /// </summary>
         private void SaveFormat(string formatName)
         {
-            Selmedex.CsvExporting.CustomCsv.WriteCustomCsvFormat(formatName, this.viewModel.CsvFormatEditVM.CustomFieldList);
+            if (Selmedex.CsvExporting.CustomCsv.WriteCustomCsvFormat(formatName, this.viewModel.CsvFormatEditVM.CustomFieldList) != CustomCsv.Result.Ok)
+            {
+                System.Windows.MessageBox.Show(UiStrings.ErrorWriting, UiStrings.Error, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                return;
+            }
             this.viewModel.CsvFormatEditVM.FormatNeedsSaving = false;
         }
         /// <summary>

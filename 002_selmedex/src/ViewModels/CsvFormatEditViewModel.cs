@@ -371,7 +371,11 @@ namespace Selmedex.ViewModels
                 // The model is copied in before writing so the saved file matches the field set
                 // shown.
                 CustomFieldList.Model = SelectedModel;
-                CustomCsv.WriteCustomCsvFormat(SelectedCustomFormat, CustomFieldList);
+                if (CustomCsv.WriteCustomCsvFormat(SelectedCustomFormat, CustomFieldList) != CustomCsv.Result.Ok)
+                {
+                    MessageBox.Show(UiStrings.ErrorWriting, UiStrings.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
                 // Cleared only after a confirmed write; nothing in this class sets it to true.
                 FormatNeedsSaving = false;
             }

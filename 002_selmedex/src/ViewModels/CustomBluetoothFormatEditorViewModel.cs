@@ -336,9 +336,12 @@ namespace Selmedex.ViewModels
                 if (MessageBox.Show(string.Format(selmedex.StringTables.UiStrings.SaveFormat, this.SelectedCustomFormat), selmedex.StringTables.UiStrings.Save, MessageBoxButton.YesNoCancel, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     this.CustomFieldList.Separator = this.textSeperator;  // now that we have the same seperator for input and output
-                    CustomBluetooth.WriteCustomCsvFormat(this.SelectedCustomFormat, this.CustomFieldList);
-                    // Cleared only after the write returns; if the write throws, the flag keeps
-                    // its value.
+                    if (CustomBluetooth.WriteCustomCsvFormat(this.SelectedCustomFormat, this.CustomFieldList) != CustomBluetooth.Result.Ok)
+                    {
+                        MessageBox.Show(selmedex.StringTables.UiStrings.ErrorWriting, selmedex.StringTables.UiStrings.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        return;
+                    }
+                    // Cleared only after a write that succeeds; a failed write keeps the flag.
                     FormatNeedsSaving = false;
                 }
             }

@@ -329,8 +329,12 @@ namespace Selmedex.ViewModels
                 if (MessageBox.Show(string.Format(selmedex.StringTables.UiStrings.SaveFormat, this.SelectedCustomFormat), selmedex.StringTables.UiStrings.Save, MessageBoxButton.YesNoCancel, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     this.CustomFieldList.Separator = this.textSeperator;  // now that we have the same seperator for input and output
-                    CustomShield.WriteCustomCsvFormat(this.SelectedCustomFormat, this.CustomFieldList);
-                    // The flag is reset only after a write that does not throw.
+                    if (CustomShield.WriteCustomCsvFormat(this.SelectedCustomFormat, this.CustomFieldList) != CustomShield.Result.Ok)
+                    {
+                        MessageBox.Show(selmedex.StringTables.UiStrings.ErrorWriting, selmedex.StringTables.UiStrings.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        return;
+                    }
+                    // The flag is reset only after a write that succeeds.
                     FormatNeedsSaving = false;
                 }
             }
